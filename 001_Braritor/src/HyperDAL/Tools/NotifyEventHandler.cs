@@ -1,0 +1,4 @@
+namespace Braritor.HyperDAL.Tools
+{
+	public delegate void NotifyEventHandler(object sender, NotifyEventArgs e);
+}

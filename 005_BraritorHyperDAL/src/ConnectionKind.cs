@@ -1,0 +1,10 @@
+namespace Braritor.HyperDAL
+{
+	public enum ConnectionKind : int
+	{
+		ODBC,
+		OLE,
+		ORA,
+		SQL
+	}
+}

@@ -1,0 +1,9 @@
+namespace Braritor.HyperDAL
+{
+	public enum DatabaseType : int
+	{
+		None,
+		File,
+		Service
+	}
+}

@@ -1,0 +1,9 @@
+namespace Braritor.HyperDAL
+{
+	public enum OrderType
+	{
+		Ascending,
+		Descending,
+		Default
+	}
+}

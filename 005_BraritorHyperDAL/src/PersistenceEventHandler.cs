@@ -1,0 +1,4 @@
+namespace Braritor.HyperDAL
+{
+public delegate void PersistenceEventHandler (object sender, PersistenceEventArgs e);
+}

@@ -1,0 +1,12 @@
+namespace Braritor.HyperDAL
+{
+	/// <summary>
+	/// Summary description for RelationType.
+	/// </summary>
+	public enum RelationType
+	{
+		OneToOne,
+		OneToMany,
+		Unknown
+	}
+}

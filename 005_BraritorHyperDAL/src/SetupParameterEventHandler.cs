@@ -1,0 +1,4 @@
+namespace Braritor.HyperDAL
+{
+	public delegate void SetupParameterEventHandler( object sender, SetupParameterEventArgs e );
+}

@@ -1,0 +1,4 @@
+namespace Braritor.HyperDAL
+{
+	public delegate void SetupStringEventHandler( object sender, SetupStringEventArgs e );
+}

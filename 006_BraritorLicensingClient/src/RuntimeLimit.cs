@@ -1,0 +1,41 @@
+namespace Braritor.Licensing.Client
+{
+	using System.Xml;
+
+	internal class RuntimeLimit : LicenseBase
+	{
+		internal RuntimeLimit() { 
+			base._limitType = LicenseType.Runtime; 
+		}
+
+		internal override XmlElement __ncaec53e6d317adb1eff722d5(XmlDocument document)
+		{
+			if(document == null)
+			{
+				return null;
+			}
+			XmlElement limitElement = document.CreateElement(TextDecoder.DecodeText("runtime_only", 381702260));
+			limitElement.SetAttribute(TextDecoder.DecodeText("type", 823887441), base._limitType.ToString());
+			return limitElement;
+		}
+
+		internal override void ApplyTo(SmartLicense license)
+		{
+			if(license == null)
+			{
+				return;
+			}
+			license.ApplyRuntimeItem(this);
+		}
+
+		internal override void ValidateWith(SmartLicense license)
+		{
+			if(license == null)
+			{
+				return;
+			}
+			license.AppendRuntime(this);
+		}
+
+	}
+}
