@@ -78,8 +78,8 @@ namespace Braritor.Licensing.Client
 				return null;
 			}
 
-			XmlElement xmlElement = xmlDoc.CreateElement(@"key");
-			xmlElement.SetAttribute(@"type", this._limitType.ToString());
+			XmlElement xmlElement = xmlDoc.CreateElement(LicenseParameterDefaults.XMLTAG_LICENSEPARAMETER);
+			xmlElement.SetAttribute(SmartLicense.SMARTLICENSEPARAMETERTYPE, this._limitType.ToString());
 			xmlElement.SetAttribute(@"sequence", _sequence.ToString());
 			xmlElement.SetAttribute(@"instanceId", _instanceId.ToString());
 

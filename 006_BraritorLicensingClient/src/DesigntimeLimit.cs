@@ -8,7 +8,7 @@ namespace Braritor.Licensing.Client
 			base._limitType = LicenseType.Designtime; 
 		}
 
-		internal override XmlElement __ncaec53e6d317adb1eff722d5(XmlDocument document)
+		internal override XmlElement WriteXml(XmlDocument document)
 		{
 			if(document == null)
 			{

@@ -54,7 +54,7 @@ namespace Braritor.Licensing.Client
 			return;
 		}
 
-		internal override XmlElement __ncaec53e6d317adb1eff722d5(XmlDocument document)
+		internal override XmlElement WriteXml(XmlDocument document)
 		{
 			if(document == null)
 			{

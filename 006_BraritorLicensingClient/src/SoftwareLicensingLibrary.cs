@@ -60,51 +60,6 @@ namespace Braritor.Licensing.Client
     }
     #endregion
 
-    #region LicenseBase
-    /// <summary>
-    /// Limits Abstract Class. All limits must inherit from it.
-    /// </summary>
-    internal abstract class LicenseBase
-    {
-        internal LicenseBase()
-        {
-            this._limitType = LicenseType.Type;
-        }
-
-        #region fields
-        internal LicenseType _limitType;
-        #endregion
-
-        internal LicenseType LimitType
-        {
-            get { return this._limitType; }
-        }
-        
-        /// <summary>
-        /// Loads the XmlLimitInfos to the a Limit descendant.
-        /// </summary>
-        /// <param name="limNode">Limit.</param>
-        internal abstract void ReadXml(XmlNode limNode);
-
-        /// <summary>
-        /// Generates a XmlElement that fits our protocol and is distinct for each limit type.
-        /// </summary>
-        /// <param name="xmlDoc">XmlDocument.</param>
-        /// <returns>XmlElement.</returns>
-        internal abstract XmlElement ToXmlElement(XmlDocument xmlDoc);
-
-        /// <summary>
-        /// This method loads the limitInfo to any SmartLicense from any inherited class based on its limit type.
-        /// </summary>
-        internal abstract void ApplyTo(SmartLicense license);
-
-        /// <summary>
-        /// This method adds the limitInfo to any SmartLicense from any inherited class based on its limit type.
-        /// </summary>
-        internal abstract void ValidateWith(SmartLicense license);
-    }
-    #endregion
-
     #region StringListLimit
     /// <summary>
     /// A <see cref="LicenseBase"/> inherited class that holds a list of text entries.
@@ -149,7 +104,7 @@ namespace Braritor.Licensing.Client
             }
         }
 
-        internal override XmlElement ToXmlElement(XmlDocument xmlDoc)
+        internal override XmlElement WriteXml(XmlDocument xmlDoc)
         {
             if (xmlDoc == null)
             {

@@ -56,7 +56,7 @@ namespace Braritor.Licensing.Client
 			}
 		}
 
-		internal override XmlElement CreateXmlElement (XmlDocument doc)
+		internal override XmlElement WriteXml (XmlDocument doc)
 		{
 			if (doc == null)
 			{
