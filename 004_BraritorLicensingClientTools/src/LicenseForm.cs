@@ -7,7 +7,6 @@ using System.Resources ;
 using System.Xml.Serialization ;
 using System.Diagnostics.CodeAnalysis ;
 using System.Security.Cryptography ;
-using Braritor.Licensing.Shared ;
 using Braritor.Licensing.Client ;
 using System.Windows.Forms;
 
@@ -101,7 +100,7 @@ namespace Braritor.Licensing.Client.Tools
                   xmldoc.XmlResolver = null;
                   xmldoc.Load(tbLicenseFileName.Text);
 
-                  XmlNodeList nodelist = xmldoc.SelectNodes("/licenseStatus/xmlTicket");
+                  XmlNodeList nodelist = xmldoc.SelectNodes("/BrariTor/Products/BrariTorProduct");
 
                   foreach ( XmlNode node in nodelist )
                   {
@@ -111,7 +110,7 @@ namespace Braritor.Licensing.Client.Tools
 
                           string tmp4 = "";
 
-                          temp_attribute = node.Attributes["LicenseGuid"];
+                          temp_attribute = node.Attributes[licenseGuid];
                           if ( temp_attribute != null )
                              tmp4 = temp_attribute.Value;
 
