@@ -61,7 +61,7 @@ namespace Braritor.HyperDAL
 
 			if (persistenceObject != null)
 			{
-				fieldValue = persistenceObject.ClassMap.FieldValues[_attributeName];
+				fieldValue = persistenceObject.ClassMap.Columns[_attributeName];
 				if (fieldValue != null)
 				{
 					ColumnMap schemaField = fieldValue.ColumnDefinition;
@@ -121,7 +121,7 @@ namespace Braritor.HyperDAL
 			IDbDataParameter parameter;
 			bool isSuccess = true;
 
-			fieldValue = _persistenceObject.ClassMap.FieldValues[_attributeName];
+			fieldValue = _persistenceObject.ClassMap.Columns[_attributeName];
 			if (fieldValue == null)
 			{
 				return false;

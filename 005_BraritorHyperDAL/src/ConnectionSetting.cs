@@ -29,6 +29,11 @@ namespace Braritor.HyperDAL
 		private const string ENCRYPTION_KEY_SQLSERVER = "e1NRTH0=";			/// {SQL}
 		#endregion
 
+		/// <summary>
+		/// Stands for the password in a connection string that is shown.
+		/// </summary>
+		internal const string Cipher = "********";
+
 		#region [protected members]
 		protected	string				_name;						/// Setting name
 		protected	ConnectionKind		_connectionKind;			/// ConnectionKind
@@ -657,9 +662,9 @@ namespace Braritor.HyperDAL
 				return null;
 			}
 
-			XmlElement root = doc.CreateElement( "connection" );
+			XmlElement root = doc.CreateElement( "database" );
 			root.SetAttribute( "name" , _name );
-			root.SetAttribute( "kind" , _connectionKind.ToString() );
+			root.SetAttribute( "typename" , _connectionKind.ToString() );
 
 			XmlElement child = WriteElement(doc,"_isDataSource");
 			if ( child != null )

@@ -90,6 +90,7 @@ namespace Braritor.HyperDAL
 		internal object OriginalValue
 		{
 			get { return _originalValue; }
+			set { _originalValue = value; }
 		}
 
 		internal object Value

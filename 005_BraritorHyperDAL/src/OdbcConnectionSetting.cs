@@ -38,7 +38,7 @@ namespace Braritor.HyperDAL {
       StringBuilder sb = new StringBuilder();
 
       if(_isDataSource && _dataSource != "") {
-        sb.Append("Data Source=" + _dataSource + ";");
+        sb.Append("DSN=" + _dataSource + ";");
         if(_userName != "") { sb.Append("User ID=" + _userName + ";"); }
         if(_password != "") { sb.Append("Password=" + (useCipher ? Cipher : _password)); }
         return sb.ToString();

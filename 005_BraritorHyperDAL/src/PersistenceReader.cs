@@ -40,7 +40,7 @@ namespace Braritor.HyperDAL
 			{
 				if (_persistenceObject != null)
 				{
-					return _persistenceObject.ClassMap.AttributeMaps.Count;
+					return _persistenceObject.ClassMap.Columns.Count;
 				}
 				else
 				{
@@ -103,7 +103,7 @@ namespace Braritor.HyperDAL
 					if (_reader.Read() == true)
 					{
 						_hasRow = 1;
-						_persistenceObject.ClassMap.Load(_reader, _retrieveAttributes);
+						_persistenceObject.ClassMap.LoadFromReader(_reader, _retrieveAttributes);
 					}
 					else
 					{

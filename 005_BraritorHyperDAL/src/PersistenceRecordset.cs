@@ -49,7 +49,7 @@ namespace Braritor.HyperDAL
 			{
 				if (_persistenceObject != null)
 				{
-					return _persistenceObject.ClassMap.AttributeMaps.Count;
+					return _persistenceObject.ClassMap.Columns.Count;
 				}
 				else
 				{
@@ -249,7 +249,7 @@ namespace Braritor.HyperDAL
 		{
 			try
 			{
-				_table = _dataSet.Tables[_persistenceObject.ClassMap.SelectionMap.MarkName];
+				_table = _dataSet.Tables[_persistenceObject.ClassMap.Table.MarkName];
 				if (_table != null)
 				{
 					_table.Rows.Clear();
@@ -258,8 +258,8 @@ namespace Braritor.HyperDAL
 				if (_absolutePage <= _pageCount)
 				{
 					int startRecord = (_absolutePage - 1) * _pageSize;
-					_adapter.Fill(_dataSet, startRecord, _pageSize, _persistenceObject.ClassMap.SelectionMap.MarkName);
-					_table = _dataSet.Tables[_persistenceObject.ClassMap.SelectionMap.MarkName];
+					_adapter.Fill(_dataSet, startRecord, _pageSize, _persistenceObject.ClassMap.Table.MarkName);
+					_table = _dataSet.Tables[_persistenceObject.ClassMap.Table.MarkName];
 					if (_table != null)
 					{
 						_table.AcceptChanges();
@@ -283,7 +283,7 @@ namespace Braritor.HyperDAL
 					row = _table.Rows[_index];
 				}
 
-				_persistenceObject.ClassMap.Load(row, _retrieveAttributes);
+				_persistenceObject.ClassMap.ResetFromRow(row, _retrieveAttributes);
 			}
 		}
 

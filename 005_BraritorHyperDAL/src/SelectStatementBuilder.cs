@@ -59,7 +59,7 @@ namespace Braritor.HyperDAL
 			columnsBuilder.Remove(columnsBuilder.Length - 2, 2);
 			whereBuilder.Remove(whereBuilder.Length - 5, 5);
 
-			allBuilder.Append(ShareNames.SQLCommandBuilderStatement);
+			allBuilder.Append(SQLStatements);
 			allBuilder.Replace(ShareNames.CommandTableKeyword, record.TableName);
 			allBuilder.Replace(ShareNames.CommandUpdateColumnsKeyword, columnsBuilder.ToString());
 			allBuilder.Replace(ShareNames.CommandFilterKeyword, whereBuilder.ToString());

@@ -346,7 +346,7 @@ namespace Braritor.HyperDAL
 						{
 							string columnName = childNode.Attributes[cs_attrName].Value;
 							ColumnMap columnMap = new ColumnMap( columnName, this );
-							columnMap.ParseXmlNode( childNode );
+							columnMap.LoadFromXml( childNode );
 							_columns.AddColumnMap( columnMap );
 							if( columnMap.Key )
 								_keys.AddColumnMap( columnMap.Clone() as ColumnMap );
@@ -380,7 +380,7 @@ namespace Braritor.HyperDAL
 
 			foreach( ColumnMap column in this.ColumnMaps )
 			{
-				XmlElement colnode = column.CreateXmlNode( doc );
+				XmlElement colnode = column.SaveIntoXml( doc );
 				if( colnode != null )
 					table.AppendChild( colnode );
 			}
@@ -399,7 +399,7 @@ namespace Braritor.HyperDAL
 				{
 					string columnName = (string)row[cs_attrColumnName];
 					ColumnMap map = new ColumnMap( columnName, this );
-					map.ParseDataRow( row );
+					map.AddRow( row );
 					_columns.AddColumnMap( map );
 					if( map.Key )
 					{

@@ -1,4 +1,0 @@
-namespace Braritor.HyperDAL
-{
-	public delegate void SetupParameterEventHandler( object sender, SetupParameterEventArgs e );
-}

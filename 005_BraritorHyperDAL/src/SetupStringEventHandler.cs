@@ -1,4 +1,0 @@
-namespace Braritor.HyperDAL
-{
-	public delegate void SetupStringEventHandler( object sender, SetupStringEventArgs e );
-}
