@@ -33,13 +33,13 @@ namespace Braritor.HyperDAL {
 						break;
 				}
 
-				clause.Append(table.Columns[i].ColumnDefinition.MarkName + "¶" + param);
+				clause.Append(table.Columns[i].ColumnDefinition.MarkName + " = " + param);
 				clause.Append(" AND ");
 			}
 
 			clause.Remove(clause.Length - 5, 5);
 			temp = new StringBuilder();
-			temp.Append("DELETE FROM ");
+			temp.Append(_TEMPLATE);
 			temp.Replace("{table}", table.TableName);
 			temp.Replace("{filters}", clause.ToString());
 			
