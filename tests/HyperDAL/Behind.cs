@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Braritor.HyperDAL;
@@ -122,6 +124,43 @@ namespace Braritor.Tests.HyperDAL
 				command.CommandText = sql;
 				return broker.ExecuteNonQuery(command);
 			}
+		}
+	
+		/// <summary>
+		/// A table map of the sample table with the columns the database's schema gives, as FillTableMap maps them.
+		/// </summary>
+		internal static TableMap TableMap(string table)
+		{
+			using (PersistenceBroker broker = Broker())
+			{
+				broker.Connect();
+				IDbCommand command = broker.CreateCommand();
+				command.CommandText = "SELECT * FROM " + table;
+				TableMap map = new TableMap(table, null);
+				using (IDataReader reader = command.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
+					map.LoadColumnsFromSchema(reader.GetSchemaTable());
+				return map;
+			}
+		}
+
+		/// <summary>
+		/// A persistence object of the given type over a record of the table map, as a passed check and
+		/// TableMap.CreateEntityMap leave it (CreateEntityMap names each field through DatabaseMapMgr).
+		/// </summary>
+		internal static PersistenceObject Object(Type type, TableMap map)
+		{
+			Record record = new Record(map);
+			ArrayList fields = (ArrayList)typeof(ReadOnlyCollectionBase).GetProperty("InnerList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(record.Columns);
+			foreach (ColumnMap column in map.ColumnMaps)
+			{
+				fields.Add(new FieldValue(record, column));
+				record.Columns.CaptionList.Add(column.Name);
+			}
+			PersistenceObject persistenceObject = (PersistenceObject)FormatterServices.GetUninitializedObject(type);
+			Set(persistenceObject, "_classMap", record);
+			Set(persistenceObject, "_parentObjects", new Hashtable());
+			Set(persistenceObject, "_childObjects", new Hashtable());
+			return Set(persistenceObject, "_license", License());
 		}
 	}
 }

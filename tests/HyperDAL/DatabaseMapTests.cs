@@ -9,23 +9,10 @@ namespace Braritor.Tests.HyperDAL
 {
 	public class DatabaseMapTests
 	{
-		static DataTable ProductsSchema()
-		{
-			using (PersistenceBroker broker = Behind.Broker())
-			{
-				broker.Connect();
-				IDbCommand command = broker.CreateCommand();
-				command.CommandText = "SELECT * FROM Products";
-				using (IDataReader reader = command.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
-					return reader.GetSchemaTable();
-			}
-		}
-
 		[Fact]
 		public void TableMapHoldsTheTablesColumnsAndKeysAndKeepsThemThroughXml()
 		{
-			TableMap products = new TableMap("Products", null);
-			Assert.True(products.LoadColumnsFromSchema(ProductsSchema()));
+			TableMap products = Behind.TableMap("Products");
 
 			Assert.Equal(new[] { "productid", "productname", "quantityperunit", "unitprice" }, products.ColumnMaps.Cast<ColumnMap>().Select(c => c.Name).ToArray());
 			Assert.Equal(new[] { "productid" }, products.PrimaryKeys.Cast<ColumnMap>().Select(c => c.Name).ToArray());
@@ -54,8 +41,7 @@ namespace Braritor.Tests.HyperDAL
 		[Fact]
 		public void MapNamesGoThroughTheMapManagerWhoseLicenceCheckStopsObjectsHere()
 		{
-			TableMap products = new TableMap("Products", null);
-			products.LoadColumnsFromSchema(ProductsSchema());
+			TableMap products = Behind.TableMap("Products");
 			// Column and table names go through DatabaseMapMgr.GetMarkName: behind the data layer's own
 			// licence check the map manager runs the check again in its type initializer.
 			Assert.Throws<TypeInitializationException>(() => products.CreateEntityMap());
