@@ -1,6 +1,6 @@
 namespace Braritor.Licensing.Client
 {
-    internal class TextDecoder
+    internal partial class TextDecoder
     {
         public static string DecodeText(string text, int key)
         {

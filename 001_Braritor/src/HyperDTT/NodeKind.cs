@@ -21,5 +21,9 @@ namespace Braritor.HyperDTT
 		Script   = 0,
 		Source   = 1,
 		Assembly = 2,
+		/// <summary>
+		/// The document's source is written from its template (the kind of a script document).
+		/// </summary>
+		None = Script,
 	}
 }

@@ -95,6 +95,14 @@ namespace Braritor.HyperDTT
 
 		internal virtual void Accept(SourceSegment sectionNode)
 		{}
+
+		/// <summary>
+		/// Visits a directive block: the block applies its directive to the document.
+		/// </summary>
+		internal virtual void ApplyDirective(SourceSegment document)
+		{
+			Accept(document);
+		}
 	}
 
 	internal class ContentSegment : SourceSegment

@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using Braritor.SmartCore;
+using Braritor.Licensing.Client;
 
 namespace Braritor.HyperDTT
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using Braritor.HyperDAL.Tools;
 
 namespace Braritor.SmartCore {
 	/// <summary>

@@ -32,7 +32,8 @@ namespace Braritor.SmartCore
                 xml_reader = new XmlTextReader(new StringReader(input));
                 // Create the Xml Validating reader
                 validator_reader = new XmlValidatingReader(xml_reader);
-                validator_reader.XmlResolver = null;
+                // Mono validates against the cached schemas only when the reader has a resolver.
+                validator_reader.XmlResolver = resolver;
                 // Create the XmlTextReader for the xsd file
                 xsd_reader = new XmlTextReader(new StringReader(schema));
                 // cache the schema
