@@ -43,7 +43,7 @@ namespace Braritor.HyperDAL.Tools
 		private System.Windows.Forms.Button bnBrowsePath;
 		private System.Windows.Forms.Button bnNewMap;
 		#endregion
-		private Braritor.HyperDAL.Tools.DatabaseMap _map;
+		private DatabaseMap _map;
 		private System.Threading.Thread _thread;
 		private const  string           _templetDir="Templets\\Source\\";
 		private HyperCodeBuilder		_codeBuilder=null;

@@ -9,6 +9,7 @@ namespace Braritor.HyperDAL.Tools
     using System.Resources;
 
     using Braritor.HyperDTT;
+    using Braritor.Licensing.Client;
 
     using EnvDTE;
     using VSLangProj;
