@@ -62,8 +62,8 @@ namespace Braritor.Licensing.Client
 			{
 				return null;
 			}
-			XmlElement limitElement = document.CreateElement(TextDecoder.DecodeText("product_license_replace_newer_versions", 1851982888));
-			limitElement.SetAttribute(TextDecoder.DecodeText("name", 2121920050), base._limitType.ToString());
+			XmlElement limitElement = document.CreateElement(LicenseParameterDefaults.XMLTAG_LICENSEPARAMETER);
+			limitElement.SetAttribute(SmartLicense.SMARTLICENSEPARAMETERTYPE, base._limitType.ToString());
 
 			for(int index = new int(); index < this.names.Count; index++)
 			{

@@ -14,8 +14,8 @@ namespace Braritor.Licensing.Client
 			{
 				return null;
 			}
-			XmlElement limitElement = document.CreateElement(TextDecoder.DecodeText("design_time_only", 336663897));
-			limitElement.SetAttribute(TextDecoder.DecodeText("type", 955221421), base._limitType.ToString());
+			XmlElement limitElement = document.CreateElement(LicenseParameterDefaults.XMLTAG_LICENSEPARAMETER);
+			limitElement.SetAttribute(SmartLicense.SMARTLICENSEPARAMETERTYPE, base._limitType.ToString());
 			return limitElement;
 		}
 

@@ -60,8 +60,8 @@ namespace Braritor.Licensing.Client
 			{
 				return null;
 			}
-			XmlElement limitElement = document.CreateElement(TextDecoder.DecodeText("product_license_commercial_instances", 461241283));
-			limitElement.SetAttribute(TextDecoder.DecodeText("name", 868945336), base._limitType.ToString());
+			XmlElement limitElement = document.CreateElement(LicenseParameterDefaults.XMLTAG_LICENSEPARAMETER);
+			limitElement.SetAttribute(SmartLicense.SMARTLICENSEPARAMETERTYPE, base._limitType.ToString());
 			for(int index = new int(); index < this.names.Count; index++)
 			{
 				XmlElement machineElement = document.CreateElement(TextDecoder.DecodeText("Machine", 1215992330));

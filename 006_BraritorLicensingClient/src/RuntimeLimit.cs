@@ -14,8 +14,8 @@ namespace Braritor.Licensing.Client
 			{
 				return null;
 			}
-			XmlElement limitElement = document.CreateElement(TextDecoder.DecodeText("runtime_only", 381702260));
-			limitElement.SetAttribute(TextDecoder.DecodeText("type", 823887441), base._limitType.ToString());
+			XmlElement limitElement = document.CreateElement(LicenseParameterDefaults.XMLTAG_LICENSEPARAMETER);
+			limitElement.SetAttribute(SmartLicense.SMARTLICENSEPARAMETERTYPE, base._limitType.ToString());
 			return limitElement;
 		}
 

@@ -10,7 +10,8 @@ namespace Braritor.Tests.Licensing
 		public void SavedLicencesAndTheirLimitsLoadBack()
 		{
 			string file = LicenseFiles.Write(LicenseFiles.NewPath(), LicenseFiles.Licence("guid-1", "SERIAL",
-				"<Feature tag=\"Trial\" LimitValues=\"30\"/><Feature tag=\"Activation\" sequence=\"2\"/><Feature tag=\"NoSuchLimit\"/>"));
+				"<Feature tag=\"Trial\" LimitValues=\"30\"/><Feature tag=\"Activation\" sequence=\"2\"/><Feature tag=\"NoSuchLimit\"/>" +
+				"<Feature tag=\"Runtime\"/><Feature tag=\"Designtime\"/><Feature tag=\"Custom\"/><Feature tag=\"Instance\"/>"));
 			LicenseStore store = LicenseStore.Create();
 			Assert.True(store.Load(file));
 			string copy = LicenseFiles.NewPath();
@@ -23,9 +24,23 @@ namespace Braritor.Tests.Licensing
 			Assert.Equal("SERIAL", licence.SerialNumber);
 			Assert.Equal(LicenseFiles.ProductGuid, licence.ProductGuid);
 			LicenseBase[] limits = licence.Items.Cast<LicenseBase>().ToArray();
-			Assert.Equal(new[] { LicenseType.Trial, LicenseType.Activation }, limits.Select(l => l.LimitType).ToArray());
+			Assert.Equal(new[] { LicenseType.Trial, LicenseType.Activation, LicenseType.Runtime, LicenseType.Designtime, LicenseType.Custom, LicenseType.Instance },
+				limits.Select(l => l.LimitType).ToArray());
 			Assert.Equal(30, ((TrialLimit)limits[0]).Count);
 			Assert.Equal(2, ((ActivationLicense)limits[1]).ActivationCount);
+		}
+	
+		[Fact]
+		public void LicenceWithATypeLimitIsNotSaved()
+		{
+			// The type limit's element and attribute names are hidden strings: such a licence cannot be written.
+			string file = LicenseFiles.Write(LicenseFiles.NewPath(), LicenseFiles.Licence("guid-1", "SERIAL", "<Feature tag=\"Type\"/>"));
+			LicenseStore store = LicenseStore.Create();
+			store.Load(file);
+			SmartLicenseProvider.ClearMessages();
+
+			Assert.False(store.Save(LicenseFiles.NewPath()));
+			Assert.Equal("The licence file could not be saved.", SmartLicenseProvider.PeekMessage());
 		}
 	}
 }
