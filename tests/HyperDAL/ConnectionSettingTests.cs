@@ -71,6 +71,13 @@ namespace Braritor.Tests.HyperDAL
 			Assert.Null(ConnectionSetting.CreateConnectionSetting("SampleA", ConnectionKind.ODBC));
 			Assert.Throws<TypeInitializationException>(() => ConnectionSettingMgr.DefaultMgr);
 			Assert.Throws<TypeInitializationException>(() => DatabaseMapMgr.DefaultMgr);
+
+			// Editions that PersistenceObject compares a licence's product name with: one the resources
+			// cannot name matches no licence, neither one without a product name nor one with an empty one.
+			Assert.Equal("Query2", GlobalResourceManager.GetLicenceString("productname", "Query2"));
+			string unnamed = GlobalResourceManager.GetLicenceString("productname", "Query9");
+			Assert.False(Behind.License()["productname"] == unnamed);
+			Assert.False(Behind.License("productname", "")["productname"] == unnamed);
 		}
 	}
 }

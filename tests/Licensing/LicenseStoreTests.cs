@@ -1,5 +1,6 @@
 using System.Linq;
 using Braritor.Licensing.Client;
+using Braritor.Tests.HyperDAL;
 using Xunit;
 
 namespace Braritor.Tests.Licensing
@@ -41,6 +42,27 @@ namespace Braritor.Tests.Licensing
 
 			Assert.False(store.Save(LicenseFiles.NewPath()));
 			Assert.Equal("The licence file could not be saved.", SmartLicenseProvider.PeekMessage());
+		}
+	
+		[Fact]
+		public void InstanceLimitCountsInstancesUntilTheirLicenceIsReleased()
+		{
+			SmartLicense licence = Behind.License();
+			InstanceLimit limit = new InstanceLimit();
+			limit.Names.Add(typeof(LicensedComponent).FullName);
+			limit.Values.Add(1);
+			Behind.Set(licence, "type", typeof(LicensedComponent));
+			Behind.Set(licence, "instance", new LicensedComponent());
+
+			licence.ApplyRuntimeCountItem(limit);
+			Assert.False((bool)Behind.Get(licence, "bInstanceExceeded"));
+			licence.ApplyRuntimeCountItem(limit);
+			Assert.True((bool)Behind.Get(licence, "bInstanceExceeded"));
+
+			Behind.Set(licence, "bInstanceExceeded", false);
+			licence.Dispose(typeof(LicensedComponent));
+			licence.ApplyRuntimeCountItem(limit);
+			Assert.False((bool)Behind.Get(licence, "bInstanceExceeded"));
 		}
 	}
 }
