@@ -10,7 +10,12 @@ namespace Braritor.Tests.HyperDAL
 		[Fact]
 		public void EachKindBuildsItsConnectionString()
 		{
-			Assert.Equal("DSN=SampleA;", Behind.SampleSetting().GetConnectionString());
+			ConnectionSetting sample = Behind.SampleSetting();
+			Assert.Equal("DSN=SampleA;", sample.GetConnectionString());
+			Assert.True(sample.TestConnectionSetting());
+			Assert.IsType<System.Data.Odbc.OdbcDataAdapter>(sample.CreateDbDataAdapter());
+			sample.DataSource = "NoSuchDsn";
+			Assert.False(sample.TestConnectionSetting());
 
 			ConnectionSetting odbc = Behind.Setting("odbc", ConnectionKind.ODBC);
 			odbc.Provider = "PostgreSQL Unicode";
@@ -69,6 +74,8 @@ namespace Braritor.Tests.HyperDAL
 		public void WithoutALicenceSettingsAndManagersAreRefused()
 		{
 			Assert.Null(ConnectionSetting.CreateConnectionSetting("SampleA", ConnectionKind.ODBC));
+			Assert.ThrowsAny<Exception>(() => PersistenceBroker.CreateBroker("SampleA"));
+			Assert.Throws<TypeInitializationException>(() => PersistenceBroker.Initialize());
 			Assert.Throws<TypeInitializationException>(() => ConnectionSettingMgr.DefaultMgr);
 			Assert.Throws<TypeInitializationException>(() => DatabaseMapMgr.DefaultMgr);
 
