@@ -45,10 +45,20 @@ namespace Braritor.Tests.HyperDAL
 			// Column and table names go through DatabaseMapMgr.GetMarkName: behind the data layer's own
 			// licence check the map manager runs the check again in its type initializer.
 			Assert.Throws<TypeInitializationException>(() => products.CreateEntityMap());
+			PersistenceObject product = Behind.Object(typeof(PersistenceObject), products);
+			product["productid"] = 950;
+			Assert.Equal(ObjectState.NewDirty, product.State);
+			bool beforeSave = false;
+			product.BeforeSave += (sender, e) => beforeSave = true;
 			using (PersistenceBroker broker = Behind.Broker())
 			{
 				broker.Connect();
 				PersistenceBroker.ClearMessages();
+				Assert.False(product.Save(broker));
+				Assert.False(beforeSave);
+				Assert.Equal("The object could not be saved.", PersistenceBroker.PeekMessage());
+				Assert.False(product.Retrieve(broker));
+				Assert.False(product.Delete(broker));
 				Assert.False(products.FillTableMap(broker.Connection));
 				Assert.Contains(PersistenceBroker.GetAllMessages(), m => m.Contains("DatabaseMapMgr"));
 			}
