@@ -8,6 +8,10 @@ apt-get update -qq
 apt-get install -y -qq mono-complete xvfb xauth postgresql unixodbc odbc-postgresql >/dev/null
 
 cluster=$(pg_lsclusters -h | awk 'NR==1 {print $1" "$2}')
+if [ -z "$cluster" ]; then
+	cluster="$(ls /usr/lib/postgresql | sort -n | tail -1) main"
+	pg_createcluster $cluster >/dev/null
+fi
 pg_ctlcluster $cluster start 2>/dev/null || true
 as_postgres() { su postgres -c "$*"; }
 as_postgres "psql -qtAc \"SELECT 1 FROM pg_roles WHERE rolname='sample'\"" | grep -q 1 ||
