@@ -12,7 +12,7 @@ if [ -z "$cluster" ]; then
 	cluster="$(ls /usr/lib/postgresql | sort -n | tail -1) main"
 	pg_createcluster $cluster >/dev/null
 fi
-pg_ctlcluster $cluster start 2>/dev/null || true
+pg_ctlcluster $cluster start >/dev/null 2>&1 || true
 as_postgres() { su postgres -c "$*"; }
 as_postgres "psql -qtAc \"SELECT 1 FROM pg_roles WHERE rolname='sample'\"" | grep -q 1 ||
 	as_postgres "psql -qc \"CREATE ROLE sample LOGIN PASSWORD 'sample'\""
