@@ -6,7 +6,7 @@ CREATE TABLE Products (
 	ProductID integer PRIMARY KEY,
 	ProductName varchar(40) NOT NULL,
 	QuantityPerUnit varchar(20),
-	UnitPrice double precision
+	UnitPrice numeric(19,4)
 );
 
 CREATE TABLE Customers (

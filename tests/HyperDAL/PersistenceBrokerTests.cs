@@ -32,12 +32,12 @@ namespace Braritor.Tests.HyperDAL
 				{
 					Assert.True(reader.Read());
 					Assert.Equal("Tea", reader.GetString(0));
-					Assert.Equal(50.0, reader.GetDouble(1));
+					Assert.Equal(50m, reader.GetDecimal(1));
 				}
 
 				Assert.False(broker.IsOpen); // the reader closes the connection with it
 				broker.Connect();
-				Assert.Equal(50.0, broker.ExecuteScalar(Command(broker, "select sum(UnitPrice) from Products where ProductID >= 900")));
+				Assert.Equal(50m, broker.ExecuteScalar(Command(broker, "select sum(UnitPrice) from Products where ProductID >= 900")));
 
 				var table = new DataSet();
 				broker.ExecuteQuery(Command(broker, "select * from Products where ProductID = 901")).Fill(table);

@@ -56,11 +56,11 @@ namespace Braritor.Tests.Samples
 					rd.Close();
 					return read;
 				});
-				Assert.Equal("100 - 龙井茶 - 4 盒 - 50\r\n", msg);
+				Assert.Equal("100 - 龙井茶 - 4 盒 - 50.0000\r\n", msg);
 
-				Assert.Equal("50", "" + Run(broker, "select sum(UnitPrice) from Products", (b, c) => b.ExecuteScalar(c)));
+				Assert.Equal("50.0000", "" + Run(broker, "select sum(UnitPrice) from Products", (b, c) => b.ExecuteScalar(c)));
 				Behind.Execute("insert into Products values(101, 'Oolong', '1 box', 12.5)");
-				Assert.Equal("62.5", "" + Run(broker, "select sum(UnitPrice) from Products", (b, c) => b.ExecuteScalar(c)));
+				Assert.Equal("62.5000", "" + Run(broker, "select sum(UnitPrice) from Products", (b, c) => b.ExecuteScalar(c)));
 				Behind.Execute("delete from Products");
 				Assert.Equal(DBNull.Value, Run(broker, "select sum(UnitPrice) from Products", (b, c) => b.ExecuteScalar(c)));
 			}
