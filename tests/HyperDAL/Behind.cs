@@ -16,29 +16,26 @@ namespace Braritor.Tests.HyperDAL
 	{
 		internal const string SampleDsn = "SampleA";
 
-		internal static T Set<T>(T target, string field, object value)
+		static FieldInfo Field(object target, string field)
 		{
 			for (Type type = target.GetType(); type != null; type = type.BaseType)
 			{
 				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 				if (info != null)
-				{
-					info.SetValue(target, value);
-					return target;
-				}
+					return info;
 			}
-			throw new MissingFieldException(typeof(T).Name, field);
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		internal static T Set<T>(T target, string field, object value)
+		{
+			Field(target, field).SetValue(target, value);
+			return target;
 		}
 
 		internal static object Get(object target, string field)
 		{
-			for (Type type = target.GetType(); type != null; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (info != null)
-					return info.GetValue(target);
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
+			return Field(target, field).GetValue(target);
 		}
 
 		/// <summary>

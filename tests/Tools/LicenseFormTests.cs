@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Braritor.Licensing.Client;
 using Braritor.Licensing.Client.Tools;
+using Braritor.Tests.HyperDAL;
 using Braritor.Tests.Licensing;
 using Xunit;
 
@@ -18,7 +19,7 @@ namespace Braritor.Tests.Tools
 
 		static T Field<T>(object form, string name)
 		{
-			return (T)typeof(LicenseForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+			return (T)Behind.Get(form, name);
 		}
 
 		static void Click(object form, Type type, string handler)
@@ -106,7 +107,7 @@ namespace Braritor.Tests.Tools
 				Field<ComboBox>(form, "cbTickets").SelectedIndex = 0;
 				Assert.Equal(new[] { "Warning" }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
 
-				typeof(LicenseForm2).GetField("tbKey", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, new TextBox { Text = "QQQQQ-WWWWW" });
+				Behind.Set(form, "tbKey", new TextBox { Text = "QQQQQ-WWWWW" });
 				Assert.Equal(new[] { "Error" }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
 			}
 			Assert.Equal(before, File.ReadAllText(file));
