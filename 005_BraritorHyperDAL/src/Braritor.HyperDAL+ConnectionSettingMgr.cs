@@ -390,7 +390,7 @@ namespace Braritor.HyperDAL {
 						if ( index >= count ) {
 							index = count;
 						}
-						this._default = this._connectionSettings[index - 1].Name;
+						this._default = this._connectionSettings[index > 0 ? index - 1 : 0].Name;
 					}
 				} else {
 					this._default = "";

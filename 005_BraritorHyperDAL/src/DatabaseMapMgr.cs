@@ -685,7 +685,7 @@ namespace Braritor.HyperDAL
                         {
                             index = this.pDatabaseMaps.Count;
                         }
-                        this.pDefault = this.pDatabaseMaps[ index - 1 ].Name;
+                        this.pDefault = this.pDatabaseMaps[ index > 0 ? index - 1 : 0 ].Name;
                     }
                 }
                 else

@@ -1,5 +1,5 @@
 using System;
-using System.Xml;
+using System.IO;
 using Braritor.HyperDAL;
 using Xunit;
 
@@ -17,7 +17,7 @@ namespace Braritor.Tests.HyperDAL
 			sample.DataSource = "NoSuchDsn";
 			Assert.False(sample.TestConnectionSetting());
 
-			ConnectionSetting odbc = Behind.Setting("odbc", ConnectionKind.ODBC);
+			ConnectionSetting odbc = ConnectionSetting.CreateConnectionSetting("odbc", ConnectionKind.ODBC);
 			odbc.Provider = "PostgreSQL Unicode";
 			odbc.Type = DatabaseType.Service;
 			odbc.HostName = "localhost";
@@ -27,17 +27,17 @@ namespace Braritor.Tests.HyperDAL
 			Assert.Equal("Provider=PostgreSQL Unicode;Server=localhost;Initial Catalog=sample;User ID=sample;Password=secret;Persist Security Info=False", odbc.GetConnectionString());
 			Assert.Contains("Password=********;", odbc.GetConnectionString(true));
 
-			ConnectionSetting ole = Behind.Setting("ole", ConnectionKind.OLE);
+			ConnectionSetting ole = ConnectionSetting.CreateConnectionSetting("ole", ConnectionKind.OLE);
 			ole.Provider = "SQLOLEDB";
 			ole.UseTrustedConnection = true;
 			Assert.StartsWith("Provider=SQLOLEDB;", ole.GetConnectionString());
 
-			ConnectionSetting ora = Behind.Setting("ora", ConnectionKind.ORA);
+			ConnectionSetting ora = ConnectionSetting.CreateConnectionSetting("ora", ConnectionKind.ORA);
 			ora.DataSource = "orcl";
 			ora.UserName = "scott";
 			Assert.Contains("scott", ora.GetConnectionString());
 
-			ConnectionSetting sql = Behind.Setting("sql", ConnectionKind.SQL);
+			ConnectionSetting sql = ConnectionSetting.CreateConnectionSetting("sql", ConnectionKind.SQL);
 			sql.HostName = "localhost";
 			sql.DatabaseName = "sample";
 			sql.Password = "secret";
@@ -46,38 +46,50 @@ namespace Braritor.Tests.HyperDAL
 		}
 
 		[Fact]
-		public void SettingWrittenToXmlReadsBackWithItsPasswordStoredEncrypted()
+		public void ManagerAddsUpdatesSavesLoadsAndDeletesSettingsWithThePasswordStoredEncrypted()
 		{
-			ConnectionSetting setting = Behind.Setting("sql", ConnectionKind.SQL);
-			setting.HostName = "db.local";
-			setting.DatabaseName = "sample";
-			setting.UserName = "sample";
-			setting.Password = "s3cret";
-			setting.Pooling = true;
-			setting.MaxSize = 50;
+			ConnectionSettingMgr manager = ConnectionSettingMgr.DefaultMgr;
+			manager.NewDocument();
+			Assert.True(manager.AddConnectionSetting(ConnectionSetting.CreateConnectionSetting("first", ConnectionKind.SQL)));
+			Assert.False(manager.AddConnectionSetting(ConnectionSetting.CreateConnectionSetting("first", ConnectionKind.ODBC)));
+			Assert.True(manager.AddConnectionSetting(Behind.SampleSetting()));
+			ConnectionSetting changed = ConnectionSetting.CreateConnectionSetting("first", ConnectionKind.SQL);
+			changed.HostName = "db.local";
+			changed.Password = "s3cret";
+			Assert.True(manager.UpdateConnectionSetting(changed));
 
-			XmlDocument doc = new XmlDocument();
-			XmlElement element = setting.ToXmlElement(doc);
-			Assert.Equal("database", element.Name);
-			Assert.Equal("SQL", element.GetAttribute("typename"));
-			string stored = element.SelectSingleNode("param[@name='_password']/@value").Value;
-			Assert.NotEqual("s3cret", stored);
-			Assert.DoesNotContain("s3cret", element.OuterXml);
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csx");
+			Assert.True(manager.SaveDocument(file));
+			Assert.DoesNotContain("s3cret", File.ReadAllText(file));
+			manager.NewDocument();
+			Assert.True(manager.LoadDocument(file));
+			Assert.Equal("first", manager.Default);
+			Assert.Equal(2, manager.ConnectionSettings.Count);
+			Assert.Equal("s3cret", manager.ConnectionSettings["first"].Password);
+			Assert.Equal(changed.GetConnectionString(), manager.ConnectionSettings["first"].GetConnectionString());
+			Assert.Equal(Behind.SampleSetting().GetConnectionString(), manager.ConnectionSettings[Behind.SampleDsn].GetConnectionString());
 
-			ConnectionSetting read = Behind.Setting("sql", ConnectionKind.SQL);
-			read.ReadFromXml(element);
-			Assert.Equal(setting.GetConnectionString(), read.GetConnectionString());
-			Assert.Equal("s3cret", read.Password);
+			// Deleting the default, first in the list, makes the next one the default.
+			Assert.True(manager.DeleteConnectionSetting("first"));
+			Assert.Equal(Behind.SampleDsn, manager.Default);
+			PersistenceBroker.ClearMessages();
+			Assert.False(manager.DeleteConnectionSetting("missing"));
+			Assert.Equal("The connection setting could not be deleted.", PersistenceBroker.PeekMessage());
+			Assert.Equal(1, manager.ConnectionSettings.Count);
 		}
 
 		[Fact]
 		public void WithoutALicenceSettingsAndManagersAreRefused()
 		{
-			Assert.Null(ConnectionSetting.CreateConnectionSetting("SampleA", ConnectionKind.ODBC));
-			Assert.ThrowsAny<Exception>(() => PersistenceBroker.CreateBroker("SampleA"));
-			Assert.Throws<TypeInitializationException>(() => PersistenceBroker.Initialize());
-			Assert.Throws<TypeInitializationException>(() => ConnectionSettingMgr.DefaultMgr);
-			Assert.Throws<TypeInitializationException>(() => DatabaseMapMgr.DefaultMgr);
+			PassedCheck.InForce(() =>
+			{
+				Assert.Null(ConnectionSetting.CreateConnectionSetting("SampleA", ConnectionKind.ODBC));
+				Assert.ThrowsAny<Exception>(() => PersistenceBroker.CreateBroker("SampleA"));
+				Assert.Throws<TypeInitializationException>(() => PersistenceBroker.Initialize());
+				Assert.Throws<TypeInitializationException>(() => ConnectionSettingMgr.DefaultMgr);
+				Assert.Throws<TypeInitializationException>(() => DatabaseMapMgr.DefaultMgr);
+				Assert.Null(DatabaseMap.CreateDatabaseMap("Sample"));
+			});
 
 			// Editions that PersistenceObject compares a licence's product name with: one the resources
 			// cannot name matches no licence, neither one without a product name nor one with an empty one.

@@ -1,5 +1,5 @@
 using System;
-using System.Data;
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Braritor.HyperDAL;
@@ -9,13 +9,23 @@ namespace Braritor.Tests.HyperDAL
 {
 	public class DatabaseMapTests
 	{
+		static string[] Names(ColumnMapCollection columns)
+		{
+			return columns.Cast<ColumnMap>().Select(c => c.Name).ToArray();
+		}
+
 		[Fact]
 		public void TableMapHoldsTheTablesColumnsAndKeysAndKeepsThemThroughXml()
 		{
-			TableMap products = Behind.TableMap("Products");
+			TableMap products = DatabaseMap.CreateDatabaseMap("Sample").CreateTableMap("Products");
+			using (PersistenceBroker broker = Behind.Broker())
+			{
+				broker.Connect();
+				Assert.True(products.FillTableMap(broker.Connection));
+			}
 
-			Assert.Equal(new[] { "productid", "productname", "quantityperunit", "unitprice" }, products.ColumnMaps.Cast<ColumnMap>().Select(c => c.Name).ToArray());
-			Assert.Equal(new[] { "productid" }, products.PrimaryKeys.Cast<ColumnMap>().Select(c => c.Name).ToArray());
+			Assert.Equal(new[] { "productid", "productname", "quantityperunit", "unitprice" }, Names(products.ColumnMaps));
+			Assert.Equal(new[] { "productid" }, Names(products.PrimaryKeys));
 			Assert.Equal(typeof(int).FullName, products.ColumnMaps[0].DataType);
 			Assert.False(products.ColumnMaps[1].AllowDBNull);
 
@@ -24,43 +34,95 @@ namespace Braritor.Tests.HyperDAL
 			Assert.True(read.LoadFromXml(xml));
 			Assert.Equal(xml.OuterXml, read.ToXml(new XmlDocument()).OuterXml);
 			Assert.True(read.ColumnMaps[0].Key);
-			Assert.Equal(1, read.PrimaryKeys.Count);
+			Assert.Single(read.PrimaryKeys);
 		}
-	
+
 		[Fact]
-		public void RuntimeMapsWithoutAValidLicenceGiveNull()
+		public void RuntimeMapsReadTheTablesFromTheDatabaseAndRelateThem()
 		{
 			using (PersistenceBroker broker = Behind.Broker())
 			{
-				Assert.Null(PersistenceBroker.CreateRuntimePersistenceObject(broker, "Products"));
-				Assert.Null(PersistenceBroker.CreateRuntimePersistenceObject(broker, "Cheap", "select * from Products where UnitPrice < 10"));
-				Assert.Null(PersistenceBroker.CreateRuntimeRelation("Orders", "Customers", "Orders", new[] { "CustomerID" }, new[] { "CustomerID" }));
+				broker.Connect();
+				PersistenceObject customer = PersistenceBroker.CreateRuntimePersistenceObject(broker, "Customers");
+				Assert.Equal(new[] { "customerid", "contactname", "contacttitle", "address", "postalcode", "phone" }, Names(customer.ClassMap.Table.ColumnMaps));
+				Assert.Same(customer.ClassMap.Table, PersistenceBroker.CreateRuntimePersistenceObject(broker, "Customers").ClassMap.Table);
+				Assert.NotNull(PersistenceBroker.CreateRuntimePersistenceObject(broker, "Products"));
+
+				RelationMap relation = PersistenceBroker.CreateRuntimeRelation("ContactProducts", "Customers", "Products", new[] { "contactname" }, new[] { "productname" });
+				KeyMap key = relation.KeyMaps.Cast<KeyMap>().Single();
+				Assert.Equal("contactname", key.ParentColumn.Name);
+				Assert.Equal("productname", key.ChildColumn.Name);
+				Assert.Same(relation, customer.ClassMap.Table.ChildRelations["ContactProducts"]);
+				Assert.Same(relation, DatabaseMap.SharedInstance.TableMaps["Products"].ParentRelations["ContactProducts"]);
+
+				// A licence without the runtime maps' entry gets none.
+				Behind.Set(DatabaseMap.SharedInstance, "_license", Behind.License());
+				try
+				{
+					Assert.Null(PersistenceBroker.CreateRuntimePersistenceObject(broker, "Customers"));
+					Assert.Null(PersistenceBroker.CreateRuntimePersistenceObject(broker, "Cheap", "select * from Products where UnitPrice < 10"));
+					Assert.Null(PersistenceBroker.CreateRuntimeRelation("ContactProducts", "Customers", "Products", new[] { "contactname" }, new[] { "productname" }));
+				}
+				finally
+				{
+					Behind.Set(DatabaseMap.SharedInstance, "_license", PassedCheck.Licence);
+				}
 			}
 		}
 
 		[Fact]
-		public void MapNamesGoThroughTheMapManagerWhoseLicenceCheckStopsObjectsHere()
+		public void MapManagerDeletingItsFirstDefaultMapMakesTheNextOneDefault()
 		{
-			TableMap products = Behind.TableMap("Products");
-			// Column and table names go through DatabaseMapMgr.GetMarkName: behind the data layer's own
-			// licence check the map manager runs the check again in its type initializer.
-			Assert.Throws<TypeInitializationException>(() => products.CreateEntityMap());
-			PersistenceObject product = Behind.Object(typeof(PersistenceObject), products);
-			product["productid"] = 950;
-			Assert.Equal(ObjectState.NewDirty, product.State);
-			bool beforeSave = false;
-			product.BeforeSave += (sender, e) => beforeSave = true;
+			DatabaseMapMgr manager = DatabaseMapMgr.DefaultMgr;
+			manager.NewDocument();
+			Assert.True(manager.AddDatabaseMap(DatabaseMap.CreateDatabaseMap("First")));
+			Assert.False(manager.AddDatabaseMap(DatabaseMap.CreateDatabaseMap("First")));
+			Assert.True(manager.AddDatabaseMap(DatabaseMap.CreateDatabaseMap("Second")));
+			Assert.Equal("First", manager.Default);
+			Assert.True(manager.DeleteDatabaseMap("First"));
+			Assert.Equal("Second", manager.Default);
+			Assert.False(manager.DeleteDatabaseMap("Missing"));
+		}
+
+		[Fact]
+		public void PersistenceObjectInsertsUpdatesAndDeletesItsRow()
+		{
+			Behind.Execute("delete from Customers");
 			using (PersistenceBroker broker = Behind.Broker())
 			{
 				broker.Connect();
+				PersistenceObject customer = PersistenceBroker.CreateRuntimePersistenceObject(broker, "Customers");
+				var statements = new List<string>();
+				customer.BeforeSave += (sender, e) => statements.Add(e.Command.CommandText);
+				customer.AfterSave += (sender, e) => statements.Add("saved");
+				customer.BeforeDelete += (sender, e) => statements.Add(e.Command.CommandText);
+
+				customer["customerid"] = "ALFKI";
+				customer["contactname"] = "Maria Anders";
+				Assert.Equal(ObjectState.NewDirty, customer.State);
+				Assert.True(customer.Save(broker));
+				Assert.Equal(ObjectState.OldClean, customer.State);
+				Assert.Equal("Maria Anders", Behind.Scalar("select contactname from Customers where customerid = 'ALFKI'"));
+
+				customer["contactname"] = "Maria";
+				Assert.Equal(ObjectState.OldDirty, customer.State);
+				Assert.True(customer.Save(broker));
+				Assert.Equal("Maria", Behind.Scalar("select contactname from Customers where customerid = 'ALFKI'"));
+
+				// The select statement's column separators are hidden strings: the database refuses it.
 				PersistenceBroker.ClearMessages();
-				Assert.False(product.Save(broker));
-				Assert.False(beforeSave);
-				Assert.Equal("The object could not be saved.", PersistenceBroker.PeekMessage());
-				Assert.False(product.Retrieve(broker));
-				Assert.False(product.Delete(broker));
-				Assert.False(products.FillTableMap(broker.Connection));
-				Assert.Contains(PersistenceBroker.GetAllMessages(), m => m.Contains("DatabaseMapMgr"));
+				Assert.False(customer.Retrieve(broker));
+				Assert.Contains(PersistenceBroker.GetAllMessages(), m => m.Contains("syntax error"));
+
+				broker.Connect();
+				Assert.True(customer.Delete(broker));
+				Assert.Equal(0L, Convert.ToInt64(Behind.Scalar("select count(*) from Customers")));
+				Assert.Equal(new[]
+				{
+					"INSERT INTO Customers ( customerid, contactname, contacttitle, address, postalcode, phone ) VALUES ( ?, ?, ?, ?, ?, ? )", "saved",
+					"UPDATE Customers SET contactname=?, contacttitle=?, address=?, postalcode=?, phone=? WHERE customerid=?", "saved",
+					"DELETE FROM Customers WHERE customerid = ?",
+				}, statements);
 			}
 		}
 	}

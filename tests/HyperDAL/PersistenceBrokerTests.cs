@@ -62,7 +62,7 @@ namespace Braritor.Tests.HyperDAL
 				PersistenceBroker.ClearMessages();
 				Assert.Null(PersistenceBroker.PeekMessage());
 			}
-			Assert.False(Behind.Broker(Behind.Setting("none", ConnectionKind.ODBC)).Connect());
+			Assert.False(Behind.Broker(ConnectionSetting.CreateConnectionSetting("none", ConnectionKind.ODBC)).Connect());
 		}
 
 		[Fact]

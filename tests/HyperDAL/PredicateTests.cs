@@ -7,11 +7,28 @@ namespace Braritor.Tests.HyperDAL
 {
 	public class PredicateTests
 	{
+		static PersistenceObject Runtime(string table)
+		{
+			using (PersistenceBroker broker = Behind.Broker())
+			{
+				broker.Connect();
+				return PersistenceBroker.CreateRuntimePersistenceObject(broker, table);
+			}
+		}
+
+		static T Predicate<T>(PersistenceCriteria criteria, PredicateKind kind, string attribute, params object[] values) where T : PredicateNode
+		{
+			T predicate = (T)criteria.CreatePredicateNode(kind);
+			predicate.AttributeName = attribute;
+			predicate.Values = values;
+			criteria.AddNode(predicate);
+			return predicate;
+		}
+
 		[Fact]
 		public void CustomPredicateTakesItsClauseAndParametersFromItsHandlers()
 		{
-			PersistenceObject products = Behind.Object(typeof(PersistenceObject), Behind.TableMap("Products"));
-			CustomPredicate custom = (CustomPredicate)PredicateNode.Create(null, products, PredicateKind.CustomPredicate);
+			CustomPredicate custom = (CustomPredicate)PredicateNode.Create(null, Runtime("Products"), PredicateKind.CustomPredicate);
 			Assert.Equal("", custom.GetCommandText(ConnectionKind.ODBC));
 			custom.SetupString += (sender, e) => e.Text = e.Kind == ConnectionKind.ODBC ? "UnitPrice > ?" : "UnitPrice > @price";
 			custom.SetupParameter += (sender, e) =>
@@ -33,22 +50,67 @@ namespace Braritor.Tests.HyperDAL
 			}
 		}
 
+		// The comparison and LIKE operators are hidden strings.
 		[Theory]
-		[InlineData(PredicateKind.CommonPredicate)]
-		[InlineData(PredicateKind.StringPredicate)]
-		[InlineData(PredicateKind.BetweenPredicate)]
-		[InlineData(PredicateKind.InPredicate)]
-		[InlineData(PredicateKind.NullPredicate)]
-		public void ColumnPredicatesNameTheirColumnThroughTheMapManager(PredicateKind kind)
+		[InlineData(PredicateKind.CommonPredicate, "unitprice")]
+		[InlineData(PredicateKind.StringPredicate, "unitprice")]
+		[InlineData(PredicateKind.BetweenPredicate, "unitprice BETWEEN ? AND ?")]
+		[InlineData(PredicateKind.InPredicate, "unitprice IN ( ?,  ? )")]
+		[InlineData(PredicateKind.NullPredicate, "unitprice IS NULL")]
+		public void ColumnPredicatesNameTheirColumn(PredicateKind kind, string text)
 		{
-			PersistenceObject products = Behind.Object(typeof(PersistenceObject), Behind.TableMap("Products"));
-			PredicateNode predicate = PredicateNode.Create(null, products, kind);
+			PredicateNode predicate = PredicateNode.Create(null, Runtime("Products"), kind);
 			Assert.Equal(kind, predicate.Kind);
 			Assert.Equal("", predicate.GetCommandText(ConnectionKind.ODBC)); // no column named yet
 
 			predicate.AttributeName = "unitprice";
 			predicate.Values = new object[] { 10.0, 20.0 };
-			Assert.Throws<TypeInitializationException>(() => predicate.GetCommandText(ConnectionKind.ODBC));
+			Assert.Equal(text, predicate.GetCommandText(ConnectionKind.ODBC));
+		}
+
+		[Fact]
+		public void CriteriaChangeTheRowsTheirPredicatesMatch()
+		{
+			Behind.Execute("delete from Customers");
+			for (int i = 1; i <= 4; i++)
+				Behind.Execute("insert into Customers values('A" + i + "', 'name', 'title', 'street', '" + i + "0000', " + (i < 4 ? "'" + i + "'" : "null") + ")");
+			PersistenceObject customers = Runtime("Customers");
+
+			using (PersistenceBroker broker = Behind.Broker())
+			{
+				broker.Connect();
+				UpdateCriteria update = new UpdateCriteria(customers);
+				UpdateAttribute name = update.CreateUpdateAttribute();
+				name.AttributeName = "contactname";
+				name.Value = "changed";
+				update.AddUpdateAttribute(name);
+				update.BeginBracket();
+				Predicate<InPredicate>(update, PredicateKind.InPredicate, "customerid", "A1", "A3");
+				update.AddOperator(false);
+				Predicate<NullPredicate>(update, PredicateKind.NullPredicate, "phone");
+				update.EndBracket();
+				update.AddOperator(true);
+				Predicate<BetweenPredicate>(update, PredicateKind.BetweenPredicate, "postalcode", "10000", "30000");
+				string statement = null;
+				update.BeforePerform += (sender, e) => statement = e.Command.CommandText;
+
+				Assert.Equal(2, update.Perform(broker));
+				Assert.Equal("UPDATE Customers SET contactname = ? WHERE (customerid IN ( ?,  ? ) OR phone IS NULL) AND postalcode BETWEEN ? AND ?", statement);
+				Assert.Equal("A1A3", Behind.Scalar("select string_agg(customerid, '' order by customerid) from Customers where contactname = 'changed'"));
+
+				// DeleteCriteria's WHERE is a hidden string: the database refuses the statement.
+				DeleteCriteria delete = new DeleteCriteria(customers);
+				Predicate<InPredicate>(delete, PredicateKind.InPredicate, "customerid", "A1");
+				delete.BeforePerform += (sender, e) => statement = e.Command.CommandText;
+				Assert.Equal(0, delete.Perform(broker));
+				Assert.Equal("DELETE FROM Customerscustomerid IN ( ? )", statement);
+				Assert.Equal(4L, Convert.ToInt64(Behind.Scalar("select count(*) from Customers")));
+
+				// RetrieveCriteria compares licence entries whose names are hidden strings: no licence holds them.
+				RetrieveCriteria retrieve = new RetrieveCriteria(customers);
+				Assert.Null(retrieve.PerformReader(broker));
+				Assert.Null(retrieve.PerformRecordset(broker));
+			}
 		}
 	}
 }

@@ -28,25 +28,25 @@ namespace Braritor.Tests.Tools
 		}
 
 		/// <summary>
-		/// Clicks the handler and closes each message box it shows; gives the boxes' captions.
+		/// Clicks the handler and closes each message box it shows; gives the boxes' texts.
 		/// </summary>
-		static List<string> ClickAnswering(object form, Type type, string handler)
+		internal static List<string> ClickAnswering(object form, Type type, string handler)
 		{
-			var captions = new List<string>();
+			var texts = new List<string>();
 			var timer = new Timer { Interval = 100 };
 			timer.Tick += (s, e) =>
 			{
 				foreach (Form open in Application.OpenForms.OfType<Form>().ToList())
 					if (open.GetType().Name == "MessageBoxForm")
 					{
-						captions.Add(open.Text);
+						texts.Add((string)Behind.Get(open, "msgbox_text"));
 						open.Close();
 					}
 			};
 			timer.Start();
 			Click(form, type, handler);
 			timer.Stop();
-			return captions;
+			return texts;
 		}
 
 		static string OpenLicenceFile(LicenseForm form, string file)
@@ -85,8 +85,8 @@ namespace Braritor.Tests.Tools
 		{
 			using (var form = new LicenseForm())
 			{
-				Assert.Equal(new[] { "Error" }, ClickAnswering(form, typeof(LicenseForm), "BtnOpen_Click"));
-				Assert.Equal(new[] { "Warning" }, ClickAnswering(form, typeof(LicenseForm), "BtnCreateLicense_Click"));
+				Assert.Equal(new[] { "Please enter the name of a license file." }, ClickAnswering(form, typeof(LicenseForm), "BtnOpen_Click"));
+				Assert.Equal(new[] { "Please choose a license." }, ClickAnswering(form, typeof(LicenseForm), "BtnCreateLicense_Click"));
 			}
 		}
 
@@ -101,14 +101,14 @@ namespace Braritor.Tests.Tools
 			using (var form = new LicenseForm2())
 			{
 				form.ApplyMode(activation);
-				Assert.Equal(new[] { "Warning" }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
+				Assert.Equal(new[] { "Please choose a license." }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
 
 				OpenLicenceFile(form, file);
 				Field<ComboBox>(form, "cbTickets").SelectedIndex = 0;
-				Assert.Equal(new[] { "Warning" }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
+				Assert.Equal(new[] { "Please enter the key." }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
 
 				Behind.Set(form, "tbKey", new TextBox { Text = "QQQQQ-WWWWW" });
-				Assert.Equal(new[] { "Error" }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
+				Assert.Equal(new[] { "The key does not fit the license." }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
 			}
 			Assert.Equal(before, File.ReadAllText(file));
 		}
