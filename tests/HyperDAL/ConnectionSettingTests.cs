@@ -75,7 +75,7 @@ namespace Braritor.Tests.HyperDAL
 			PersistenceBroker.ClearMessages();
 			Assert.False(manager.DeleteConnectionSetting("missing"));
 			Assert.Equal("The connection setting could not be deleted.", PersistenceBroker.PeekMessage());
-			Assert.Equal(1, manager.ConnectionSettings.Count);
+			Assert.Single(manager.ConnectionSettings);
 		}
 
 		[Fact]

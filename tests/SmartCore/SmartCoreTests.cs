@@ -29,7 +29,7 @@ namespace Braritor.Tests.SmartCore
 		}
 
 		[Fact]
-		public void CompilesCSharpToARunningTypeAndLogsErrors()
+		public void CompilesCSharpAndVBToRunningTypesAndLogsErrors()
 		{
 			Assembly assembly = Compile(CompilerKind.CSharp, "public class Greeter { public static string Hello(string name) { return \"Hello \" + name; } }");
 			Assert.Equal("Hello there", assembly.GetType("Greeter").GetMethod("Hello").Invoke(null, new object[] { "there" }));
@@ -37,6 +37,13 @@ namespace Braritor.Tests.SmartCore
 			File.Delete(CompilerLog); // RuntimeCompiler writes it at BaseDirectory + "compiler.log"
 			Assert.Null(Compile(CompilerKind.CSharp, "public class Broken { int x = ; }"));
 			Assert.Contains("error", File.ReadAllText(CompilerLog));
+
+			// VB through stubs/vbnc, which hands on to Roslyn's vbc.exe.
+			assembly = Compile(CompilerKind.VB, "Public Class Doubler\n Public Shared Function Twice(x As Integer) As Integer\n Return x * 2\n End Function\nEnd Class");
+			Assert.Equal(42, assembly.GetType("Doubler").GetMethod("Twice").Invoke(null, new object[] { 21 }));
+			File.Delete(CompilerLog);
+			Assert.Null(Compile(CompilerKind.VB, "Public Class Broken\n Public Shared Function Twice(x As Integer) As Integer\n Return x *\n End Function\nEnd Class"));
+			Assert.Contains("BC30201", File.ReadAllText(CompilerLog));
 
 			Assert.Null(Compile(CompilerKind.JSharp, "public class Greeter {}"));
 			Assert.Null(RuntimeCompiler.Compiler.CompilerAssembly(null, "class A {}"));
