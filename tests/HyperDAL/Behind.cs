@@ -82,7 +82,7 @@ namespace Braritor.Tests.HyperDAL
 		/// </summary>
 		internal static int Execute(string sql)
 		{
-			return Convert.ToInt32(Run(sql, (broker, command) => broker.ExecuteNonQuery(command)));
+			return Run(sql, (broker, command) => broker.ExecuteNonQuery(command));
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace Braritor.Tests.HyperDAL
 			return Run(sql, (broker, command) => broker.ExecuteScalar(command));
 		}
 
-		static object Run(string sql, Func<PersistenceBroker, IDbCommand, object> execute)
+		static T Run<T>(string sql, Func<PersistenceBroker, IDbCommand, T> execute)
 		{
 			using (PersistenceBroker broker = Broker())
 			{

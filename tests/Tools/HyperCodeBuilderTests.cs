@@ -23,11 +23,7 @@ namespace Braritor.Tests.Tools
 
 		static DatabaseMap SampleMap()
 		{
-			DatabaseMap map = (DatabaseMap)FormatterServices.GetUninitializedObject(typeof(DatabaseMap));
-			Behind.Set(map, "_name", "Sample");
-			Behind.Set(map, "_tables", Activator.CreateInstance(typeof(TableMapCollection), true));
-			Behind.Set(map, "_relations", Activator.CreateInstance(typeof(RelationMapCollection), true));
-			Behind.Set(map, "_license", Behind.License());
+			DatabaseMap map = DatabaseMap.CreateDatabaseMap("Sample");
 			map.AddTableMap(new TableMap("Products", map));
 			map.AddTableMap(new TableMap("Customers", map));
 			return map;
