@@ -496,7 +496,7 @@ namespace Braritor.HyperDAL
                 XmlAttribute attr;
                 attr = attrs[ string.Intern( "DefaultMap" ) ];
                 attr.Value = this.pDefault;
-                root.Attributes[ "reference" ].Value = this.pReferenceFile;
+                root.SetAttribute( "reference", this.pReferenceFile );
 
                 // 依次儲存每一個 DatabaseMap 物件
                 foreach( DatabaseMap databaseMap in this.pDatabaseMaps )

@@ -71,7 +71,7 @@ namespace Braritor.Tests.HyperDAL
 		}
 
 		[Fact]
-		public void MapManagerDeletingItsFirstDefaultMapMakesTheNextOneDefault()
+		public void MapManagerDeletingItsFirstDefaultMapMakesTheNextOneDefaultAndSavesOnlyWithoutMaps()
 		{
 			DatabaseMapMgr manager = DatabaseMapMgr.DefaultMgr;
 			manager.NewDocument();
@@ -82,6 +82,19 @@ namespace Braritor.Tests.HyperDAL
 			Assert.True(manager.DeleteDatabaseMap("First"));
 			Assert.Equal("Second", manager.Default);
 			Assert.False(manager.DeleteDatabaseMap("Missing"));
+
+			// A held map's element names are hidden, so its save fails.
+			string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dmx");
+			PersistenceBroker.ClearMessages();
+			Assert.False(manager.SaveDocument(file));
+			Assert.Contains("The map file could not be saved.", PersistenceBroker.GetAllMessages());
+
+			Assert.True(manager.DeleteDatabaseMap("Second"));
+			Assert.True(manager.LinkConnectionSettingFile("CS.CSX"));
+			Assert.True(manager.SaveDocument(file));
+			XmlDocument saved = new XmlDocument();
+			saved.Load(file);
+			Assert.Equal("CS.CSX", saved.DocumentElement.GetAttribute("reference"));
 		}
 
 		[Fact]
