@@ -107,18 +107,31 @@ namespace Braritor.HyperDAL
 			value.InternalOrdinal = index;
 			_names.Insert(index, value.Name);
 			this.InnerList.Insert(index, value);
+			RenumberFrom(index + 1);
 		}
 
 		internal void Remove(ColumnMap value)
 		{
+			int index = this.InnerList.IndexOf(value);
 			_names.Remove(value.Name);
 			this.InnerList.Remove(value);
+			RenumberFrom(Math.Max(index, 0));
 		}
 
 		internal void RemoveAt(int index)
 		{
 			_names.RemoveAt(index);
 			this.InnerList.RemoveAt(index);
+			RenumberFrom(index);
+		}
+
+		/// <summary>
+		/// Gives the columns from the position on their ordinals anew, so that each is its list position.
+		/// </summary>
+		private void RenumberFrom(int index)
+		{
+			for (int i = index; i < this.InnerList.Count; i++)
+				((ColumnMap)this.InnerList[i]).InternalOrdinal = i;
 		}
 
 		#endregion // Collection members encapsulation

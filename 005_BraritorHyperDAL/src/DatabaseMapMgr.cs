@@ -405,7 +405,7 @@ namespace Braritor.HyperDAL
                 // 載入預設連結 Catalog 名稱
                 try
                 {
-                    this.pDefault = defaultNode.Attributes[ "default" ].Value;
+                    this.pDefault = defaultNode.Attributes[ string.Intern( "DefaultMap" ) ].Value;
                 }
                 catch( System.Exception e )
                 {
@@ -419,7 +419,7 @@ namespace Braritor.HyperDAL
 
                 // 依次載入每一個 DatabaseMap 物件
                 XmlNodeList elements;
-                elements = Doc.SelectNodes( string.Intern( "Catalog" ) );
+                elements = Doc.SelectNodes( string.Intern( "SmartDMX/Catalog" ) );
 
                 foreach( XmlNode child in elements )
                 {

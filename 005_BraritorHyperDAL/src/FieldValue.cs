@@ -162,7 +162,7 @@ namespace Braritor.HyperDAL
 
 			if( _columnMap.LargeObject )
 			{
-				if( _columnMap.DataType == "System.Guid" )
+				if( _columnMap.DataType == "SmartGuid" )
 				{
 					LargeTextMap ltm = Value as LargeTextMap;
 					if( ltm != null )
@@ -342,6 +342,8 @@ namespace Braritor.HyperDAL
 			{
 				PersistenceBroker.PushMessage( Ex.Message );
 				PersistenceBroker.PushMessage( PersistenceBroker.Resources.GetString( "WBE018", CultureInfo.CurrentCulture ) );
+				if( fs != null )
+					fs.Close();
 
 				return false;
 			}
@@ -395,6 +397,8 @@ namespace Braritor.HyperDAL
 			{
 				PersistenceBroker.PushMessage( Ex.Message );
 				PersistenceBroker.PushMessage( PersistenceBroker.Resources.GetString( "WBE026", CultureInfo.CurrentCulture ) );
+				if( fs != null )
+					fs.Close();
 
 				return false;
 			}

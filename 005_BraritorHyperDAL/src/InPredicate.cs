@@ -88,7 +88,7 @@ namespace Braritor.HyperDAL {
 						parameter.ParameterName = string.Concat(temp.MarkName, "_", i);
 						break;
 					case ConnectionKind.SQL:
-						parameter.ParameterName = string.Concat(" @", temp.MarkName, "_", i);
+						parameter.ParameterName = string.Concat("@", temp.MarkName, "_", i);
 						break;
 					default:
 						parameter.ParameterName = " ?";

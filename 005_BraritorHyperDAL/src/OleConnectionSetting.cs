@@ -58,7 +58,7 @@ namespace Braritor.HyperDAL {
 
       sb.Append("Persist Security Info=" + _persistSecurityInfo.ToString() + ";");
 
-      sb.Append("OLE DB Services=" + (_pooling ? "0" : StringDecoder.DecodeString("", 810209466)));
+      sb.Append("OLE DB Services=" + (_pooling ? "-1" : StringDecoder.DecodeString("", 810209466)));
 
       return sb.ToString();
     }

@@ -832,10 +832,12 @@ namespace Braritor.HyperDAL
 			try
 			{
 				command.Transaction = transaction;
+				// Within a transaction the connection stays open when the reader closes.
+				CommandBehavior close = transaction == null ? CommandBehavior.CloseConnection : CommandBehavior.Default;
 				if(useSequentialAccess)
-					reader = command.ExecuteReader(CommandBehavior.SequentialAccess | CommandBehavior.CloseConnection);
+					reader = command.ExecuteReader(CommandBehavior.SequentialAccess | close);
 				else
-					reader = command.ExecuteReader(CommandBehavior.CloseConnection);
+					reader = command.ExecuteReader(close);
 				return reader;
 			}
 			catch(Exception e)

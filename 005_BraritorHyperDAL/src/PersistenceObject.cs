@@ -402,7 +402,7 @@ namespace Braritor.HyperDAL
 				else if (this._classMap.State == TrackedState.OldClean || this._classMap.State == TrackedState.OldDirty || this._classMap.State == TrackedState.OldDelete)
 				{
 #region UPDATE
-					command.CommandText = StatementProvider.Select.BuildStatement(this._classMap, persistenceBroker.ConnectionSetting.Kind);
+					command.CommandText = StatementProvider.Update.BuildStatement(this._classMap, persistenceBroker.ConnectionSetting.Kind);
 					for (int counter = 0; counter < this._classMap.Columns.Count; counter++)
 					{
 						if (!this._classMap.Columns[counter].ColumnDefinition.Key)
@@ -643,7 +643,7 @@ namespace Braritor.HyperDAL
 				}
 				IDbCommand command = persistenceBroker.CreateCommand();
 				command.CommandType = CommandType.Text;
-				command.CommandText = StatementProvider.Update.BuildStatement(this._classMap, persistenceBroker.ConnectionSetting.Kind);
+				command.CommandText = StatementProvider.Select.BuildStatement(this._classMap, persistenceBroker.ConnectionSetting.Kind);
 				for (int counter = 0; counter < this._classMap.Columns.Count; counter++)
 				{
 					if (this._classMap.Columns[counter].ColumnDefinition.Key)

@@ -137,6 +137,8 @@ namespace Braritor.HyperDAL
 
 		private void Dispose(bool isDisposing)
 		{
+			if (isDisposing)
+				Close();
 		}
 
 		~PersistenceReader()

@@ -37,10 +37,10 @@ namespace Braritor.HyperDAL
 			_absolutePage = 1;
 			_table = null;
 			_dataSet = new DataSet();
+			_retrieveAttributes = retrieveAttributes;
 			this.PrePageCount();
 			this.FillPage();
 			this.RefreshData();
-			_retrieveAttributes = retrieveAttributes;
 		}
 
 		public int AttributeCount
@@ -268,8 +268,10 @@ namespace Braritor.HyperDAL
 
 				_index = 0;
 			}
-			catch
+			catch (Exception e)
 			{
+				PersistenceBroker.PushMessage(e.Message);
+				_table = null;
 			}
 		}
 

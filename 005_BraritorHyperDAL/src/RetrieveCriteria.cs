@@ -88,6 +88,8 @@ namespace Braritor.HyperDAL
 					{
 						PersistenceBroker.PushMessage(e.Message);
 						PersistenceBroker.PushMessage(PersistenceBroker.Resources.GetString(Braritor.HyperDAL.ShareNames.UnhandledExceptionInPBroker, CultureInfo.CurrentCulture));
+						if (dataReader != null)
+							dataReader.Close();
 						persistenceReader = null;
 					}
 					return persistenceReader;
@@ -183,6 +185,8 @@ namespace Braritor.HyperDAL
 							retrieveBuilder.Append(", ");
 					}
 				}
+				if (retrieveBuilder.ToString().EndsWith(", "))   // the last names no mapped column
+					retrieveBuilder.Length -= 2;
 			}
 
 			retrieveBuilder.Append(ShareNames.CommandFromStatement);
@@ -237,7 +241,7 @@ namespace Braritor.HyperDAL
 			try
 			{
 				OnBeforePerform(broker, transactionBroker, _countCommand);
-				count = (int) broker.ExecuteScalar(_countCommand, transactionBroker);
+				count = Convert.ToInt32(broker.ExecuteScalar(_countCommand, transactionBroker));
 				OnAfterPerform(broker, transactionBroker, _countCommand);
 			}
 			catch (Exception e)

@@ -14,9 +14,9 @@ namespace Braritor.HyperDAL {
 
 		static StatementProvider() {
 			_insert = new InsertStatementProvider();
-			_select = new UpdateCommandTextBuilder();
+			_select = new SelectStatementBuilder();
 			_delete = new DeleteStatementProvider();
-			_update = new SelectStatementBuilder();
+			_update = new UpdateCommandTextBuilder();
 		}
 
 		internal static StatementProvider Insert {

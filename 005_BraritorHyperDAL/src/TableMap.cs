@@ -286,7 +286,7 @@ namespace Braritor.HyperDAL
 					dataReader.Close();
 
 					if( table.Rows.Count > 0 )
-						this.LoadColumnsFromSchema( table );
+						hasError = !this.LoadColumnsFromSchema( table );
 					else
 						hasError = true;
 				}
@@ -324,6 +324,8 @@ namespace Braritor.HyperDAL
 			foreach( ColumnMap column in _columns )
 			{
 				map.ColumnMaps.AddColumnMap( column.Clone() as ColumnMap );
+				if( column.Key )
+					map.PrimaryKeys.AddColumnMap( column.Clone() as ColumnMap );
 			}
 
 			return map;

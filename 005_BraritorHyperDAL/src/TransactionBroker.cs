@@ -79,13 +79,15 @@ namespace Braritor.HyperDAL
 		/// <summary>
 		/// Commits the current transaction.
 		/// </summary>
-		public void Commit()
+		/// <returns>True if the transaction was committed, otherwise false</returns>
+		public bool Commit()
 		{
 			if( _transaction != null )
 			{
 				try
 				{
 					_transaction.Commit();
+					return Complete();
 				}
 				catch( Exception err )
 				{
@@ -94,18 +96,21 @@ namespace Braritor.HyperDAL
 						"TransactionBroker_Commit_Failed", CultureInfo.CurrentCulture ) );
 				}
 			}
+			return false;
 		}
 
 		/// <summary>
 		/// Rollback the current transaction.
 		/// </summary>
-		public void Rollback()
+		/// <returns>True if the transaction was rolled back, otherwise false</returns>
+		public bool Rollback()
 		{
 			if( _transaction != null )
 			{
 				try
 				{
 					_transaction.Rollback();
+					return Complete();
 				}
 				catch( Exception err )
 				{
@@ -114,6 +119,17 @@ namespace Braritor.HyperDAL
 						"TransactionBroker_Rollback_Failed", CultureInfo.CurrentCulture ) );
 				}
 			}
+			return false;
+		}
+
+		/// <summary>
+		/// Releases the transaction that was committed or rolled back.
+		/// </summary>
+		private bool Complete()
+		{
+			_transaction.Dispose();
+			_transaction = null;
+			return true;
 		}
 
 		private void Dispose( bool disposing )
@@ -121,6 +137,8 @@ namespace Braritor.HyperDAL
 			if( !_inDisposing )
 			{
 				Rollback();
+				if( _transaction != null && disposing )
+					_transaction.Dispose();
 				_inDisposing = true;
 			}
 		}

@@ -31,6 +31,8 @@ namespace Braritor.Tests.HyperDAL
 			ole.Provider = "SQLOLEDB";
 			ole.UseTrustedConnection = true;
 			Assert.StartsWith("Provider=SQLOLEDB;", ole.GetConnectionString());
+			ole.Pooling = true;
+			Assert.EndsWith("OLE DB Services=-1", ole.GetConnectionString()); // all services, pooling among them
 
 			ConnectionSetting ora = ConnectionSetting.CreateConnectionSetting("ora", ConnectionKind.ORA);
 			ora.DataSource = "orcl";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Xml;
 using Braritor.HyperDAL;
@@ -35,6 +36,30 @@ namespace Braritor.Tests.HyperDAL
 			Assert.Equal(xml.OuterXml, read.ToXml(new XmlDocument()).OuterXml);
 			Assert.True(read.ColumnMaps[0].Key);
 			Assert.Single(read.PrimaryKeys);
+			Assert.Equal(new[] { "productid" }, Names(((TableMap)products.Clone()).PrimaryKeys));
+
+			// Ordinals follow the list positions when a column is inserted or removed before others.
+			products.ColumnMaps.Insert(0, (ColumnMap)products.ColumnMaps[3].Clone());
+			Assert.Equal(new[] { 0, 1, 2, 3, 4 }, products.ColumnMaps.Cast<ColumnMap>().Select(c => c.Ordinal));
+			products.ColumnMaps.RemoveAt(1);
+			products.ColumnMaps.Remove(products.ColumnMaps[1]);
+			Assert.Equal(new[] { 0, 1, 2 }, products.ColumnMaps.Cast<ColumnMap>().Select(c => c.Ordinal));
+		}
+
+		[Fact]
+		public void LargeTextColumnGivesItsFilesTextToTheParameter()
+		{
+			ColumnMap column = new ColumnMap("notes", null);
+			column.InternalDataType = "SmartGuid";
+			column.InternalLargeObject = true;
+			column.InternalPrecision = column.InternalScale = 0;
+			string file = System.IO.Path.GetTempFileName();
+			System.IO.File.WriteAllText(file, "long text");
+			FieldValue field = new FieldValue(null, column);
+			field.Value = new LargeTextMap(file);
+			IDbDataParameter parameter = new System.Data.SqlClient.SqlCommand().CreateParameter();
+			Assert.True(field.SetParameter(parameter, ConnectionKind.SQL));
+			Assert.Equal("long text", parameter.Value);
 		}
 
 		[Fact]

@@ -73,10 +73,17 @@ namespace Braritor.Tests.HyperDAL
 				broker.Connect();
 				TransactionBroker rolledBack = broker.CreateTransactionBroker();
 				broker.ExecuteNonQuery(Command(broker, "insert into Products values(902, 'Rolled back', '', 1)"), rolledBack);
-				rolledBack.Rollback();
+				Assert.True(rolledBack.Rollback());
 				TransactionBroker committed = broker.CreateTransactionBroker();
 				broker.ExecuteNonQuery(Command(broker, "insert into Products values(903, 'Committed', '', 1)"), committed);
-				committed.Commit();
+				// A reader within the transaction leaves the connection open when it closes.
+				broker.ExecuteReader(Command(broker, "select * from Products"), false, committed).Close();
+				Assert.True(broker.IsOpen);
+				Assert.True(committed.Commit());
+				PersistenceBroker.ClearMessages();
+				committed.Dispose();
+				Assert.Null(PersistenceBroker.PeekMessage()); // nothing left to roll back
+				Assert.False(committed.Commit());
 
 				Assert.Equal(903, Convert.ToInt32(broker.ExecuteScalar(Command(broker, "select max(ProductID) from Products where ProductID >= 900"))));
 				Assert.Equal(1, Convert.ToInt32(broker.ExecuteScalar(Command(broker, "select count(*) from Products where ProductID >= 900"))));

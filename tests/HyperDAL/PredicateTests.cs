@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Data;
 using Braritor.HyperDAL;
 using Xunit;
@@ -66,6 +67,42 @@ namespace Braritor.Tests.HyperDAL
 			predicate.AttributeName = "unitprice";
 			predicate.Values = new object[] { 10.0, 20.0 };
 			Assert.Equal(text, predicate.GetCommandText(ConnectionKind.ODBC));
+		}
+
+		[Fact]
+		public void InPredicateNamesItsSqlServerParametersAsItsText()
+		{
+			PredicateNode predicate = PredicateNode.Create(null, Runtime("Products"), PredicateKind.InPredicate);
+			predicate.AttributeName = "unitprice";
+			predicate.Values = new object[] { 10.0, 20.0 };
+			IDbCommand command = new System.Data.SqlClient.SqlCommand();
+			Assert.True(predicate.ApplyToCommand(command, ConnectionKind.SQL));
+			Assert.Equal("unitprice IN ( @unitprice_0,  @unitprice_1 )", predicate.GetCommandText(ConnectionKind.SQL));
+			Assert.Equal("@unitprice_0", ((IDataParameter)command.Parameters[0]).ParameterName);
+			Assert.Equal("@unitprice_1", ((IDataParameter)command.Parameters[1]).ParameterName);
+		}
+
+		[Fact]
+		public void RecordsetLoadsItsRetrieveAttributesFromTheFirstRowAndTellsAFailedPage()
+		{
+			Behind.Execute("delete from Customers");
+			Behind.Execute("insert into Customers values('ALFKI', 'Maria Anders', 'title', 'street', '12209', '1')");
+			PersistenceObject customer = Runtime("Customers");
+			using (PersistenceBroker broker = Behind.Broker())
+			{
+				broker.Connect();
+				IDbCommand command = broker.CreateCommand();
+				command.CommandText = "select * from Customers";
+				PersistenceRecordset page = new PersistenceRecordset(customer, broker.ExecuteQuery(command), 1, new StringCollection { "contactname" });
+				Assert.True(page.HasRow);
+				Assert.Equal("Maria Anders", customer["contactname"]);
+				Assert.Equal(DBNull.Value, customer["customerid"]);
+
+				PersistenceBroker.ClearMessages();
+				command.CommandText = "select * from NoSuchTable";
+				Assert.False(new PersistenceRecordset(customer, broker.ExecuteQuery(command), 1).HasRow);
+				Assert.NotNull(PersistenceBroker.PeekMessage());
+			}
 		}
 
 		[Fact]

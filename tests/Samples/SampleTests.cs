@@ -64,7 +64,8 @@ namespace Braritor.Tests.Samples
 				for (int i = 0; i < customerProperties.Length; i++)
 					Assert.Equal(customer[i], readerType.GetProperty(customerProperties[i]).GetValue(reader));
 				Assert.False(reader.Next());
-				reader.Close();
+				reader.Dispose();
+				Assert.False(broker.IsOpen); // disposing the reader closes its data reader, and the connection with it
 			}
 		}
 	}
