@@ -105,10 +105,11 @@ namespace CS
 			// Values are positional and must follow the Products column order; ProductID 100 is
 			// the row btnReader_Click reads back.
 			dbCommand.CommandText = "insert into Products values(100, '龙井茶', '4 盒', 50.00)";
-			broker.ExecuteNonQuery(dbCommand);
+			int rows = broker.ExecuteNonQuery(dbCommand);
 			broker.Disconnect();
 			broker.Dispose();
-			MessageBox.Show("Saving is done", "Use Sql Command");
+			// A failed insert (product 100 saved before) tells the broker's message.
+			MessageBox.Show(rows > 0 ? "Saving is done" : PersistenceBroker.PeekMessage(), "Use Sql Command");
 		}
 
 		private void btnReader_Click(object sender, System.EventArgs e)
@@ -118,18 +119,26 @@ namespace CS
 			broker.Connect();
 			IDbCommand dbCommand = broker.CreateCommand();
 			dbCommand.CommandText = "select * from Products where ProductID = 100";
-			IDataReader rd = broker.ExecuteReader(dbCommand, false);
-			while(rd.Read())
+			IDataReader rd = null;
+			try
 			{
-				// Columns are read by index in table order, so Products needs at least four. With
-				// no matching row msg stays empty.
-				msg = msg + rd[0] + " - " + rd[1] + " - " + rd[2] + " - " + rd[3] + "\r\n";
+				rd = broker.ExecuteReader(dbCommand, false);
+				while(rd.Read())
+				{
+					// Columns are read by index in table order, so Products needs at least four. With
+					// no matching row msg stays empty.
+					msg = msg + rd[0] + " - " + rd[1] + " - " + rd[2] + " - " + rd[3] + "\r\n";
+				}
 			}
-			// The reader is closed before Disconnect because it still reads through the broker's
-			// connection.
-			rd.Close();
-			broker.Disconnect();
-			broker.Dispose();
+			finally
+			{
+				// The reader is closed before Disconnect because it still reads through the broker's
+				// connection.
+				if(rd != null)
+					rd.Close();
+				broker.Disconnect();
+				broker.Dispose();
+			}
 			MessageBox.Show(msg, "Use Sql Command");
 		}
 

@@ -132,12 +132,13 @@ namespace VB
             System.Data.IDbCommand cmd = _broker.CreateCommand();
             // No column list, so the four values must match the table's column count and order.
             cmd.CommandText = "insert into Products values(100, '龙井茶', '4 盒', 50.00)";
-            _broker.ExecuteNonQuery(cmd);
+            int rows = _broker.ExecuteNonQuery(cmd);
 
             _broker.Disconnect();
             _broker.Dispose();
 
-            MessageBox.Show("Saving is done", "Use Sql Command");
+            // A failed insert (product 100 saved before) tells the broker's message.
+            MessageBox.Show(rows > 0 ? "Saving is done" : PersistenceBroker.PeekMessage(), "Use Sql Command");
         }
 
         private void btnReader_Click(object sender, EventArgs e)
@@ -151,15 +152,21 @@ namespace VB
             // Starts null; concatenating null adds nothing, and if no row matches, the box shows
             // empty text.
             string results = null;
-            System.Data.IDataReader rdr;
-            rdr = _broker.ExecuteReader(cmd, false);
-            while (rdr.Read())
-                results = results + rdr[0] + " - " + rdr[1] + " - " + rdr[2] + " - " + rdr[3] + "\r\n";
-
-            // Close the reader before disconnecting the broker it reads through.
-            rdr.Close();
-            _broker.Disconnect();
-            _broker.Dispose();
+            System.Data.IDataReader rdr = null;
+            try
+            {
+                rdr = _broker.ExecuteReader(cmd, false);
+                while (rdr.Read())
+                    results = results + rdr[0] + " - " + rdr[1] + " - " + rdr[2] + " - " + rdr[3] + "\r\n";
+            }
+            finally
+            {
+                // Close the reader before disconnecting the broker it reads through.
+                if (rdr != null)
+                    rdr.Close();
+                _broker.Disconnect();
+                _broker.Dispose();
+            }
 
             MessageBox.Show(results, "Use Sql Command");
         }

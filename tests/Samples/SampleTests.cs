@@ -28,6 +28,7 @@ namespace Braritor.Tests.Samples
 			using (Form form = (Form)Activator.CreateInstance(formType))
 			{
 				Assert.Equal(new[] { "Saving is done" }, LicenseFormTests.ClickAnswering(form, formType, "btnNonQuery_Click"));
+				Assert.Equal(new[] { "The command failed." }, LicenseFormTests.ClickAnswering(form, formType, "btnNonQuery_Click")); // product 100 stands
 				Assert.Equal(new[] { "100 - 龙井茶 - 4 盒 - 50.0000\r\n" }, LicenseFormTests.ClickAnswering(form, formType, "btnReader_Click"));
 				Assert.Equal(new[] { "50.0000" }, LicenseFormTests.ClickAnswering(form, formType, "btnScalar_Click"));
 			}
