@@ -26,5 +26,15 @@ namespace Braritor.Tests.HyperDTT
 			Assert.False(TextTranslatorMgr.Translator.TranslateFromFile(options, file, "out.txt"));
 			Assert.False(File.Exists(options.OutputPath + "out.txt"));
 		}
+
+		[Fact]
+		public void IncludeDirectiveNamesItsFileAndTemplateDirectiveItsAttribute()
+		{
+			FileDirective include = Assert.IsType<FileDirective>(SourceSegment.Create(NodeKind.Statement, " include file='Table.dtt'"));
+			Assert.Equal("Table.dtt", include.FileName);
+			AttributeNode template = Assert.IsType<AttributeNode>(SourceSegment.Create(NodeKind.Statement, " template language=\"C#\""));
+			Assert.Equal("language", template.AttributeName);
+			Assert.Equal("C#", template.AttributeValue);
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
@@ -46,6 +47,16 @@ namespace Braritor.Tests.Tools
 
 			Assert.Equal("The source code could not be generated.\r\n", Control<TextBox>(form, "textMessage").Text);
 			Assert.True(Control<Button>(form, "bnClose").Enabled);
+		}
+
+		[Fact]
+		public void LoadingAnotherMapFileForgetsTheMapChosenBefore()
+		{
+			frmCodeBuilder form = Form();
+			Behind.Set(form, "_map", Braritor.HyperDAL.DatabaseMap.CreateDatabaseMap("Chosen"));
+			Control<TextBox>(form, "textMapFile").Text = Path.Combine(Path.GetTempPath(), "other.dmx");
+			typeof(frmCodeBuilder).GetMethod("bnChangeMap_Click", Private).Invoke(form, new object[] { form, EventArgs.Empty });
+			Assert.Null(Behind.Get(form, "_map"));
 		}
 
 		[Fact]

@@ -14,8 +14,8 @@ namespace Braritor.HyperDTT
 			Match match = regex.Match(_text);
 
 			if (match.Success) {
-				attributeName  = match.Result("");
-				attributeValue = match.Result("");
+				attributeName  = match.Result("${attr}");
+				attributeValue = match.Result("${text}");
 			}
 			else {
 				attributeName  = "";

@@ -14,7 +14,7 @@ namespace Braritor.HyperDTT
 			Match match = regex.Match(_text);
 
 			if (match.Success) {
-				fileName = match.Result("");
+				fileName = match.Result("${fn}");
 			}
 			else {
 				fileName = "";

@@ -36,7 +36,7 @@ namespace Braritor.HyperDTT
 					if(includeMatch.Success)
 					{
 						includeFile = includeMatch.Result("${text}");
-						sectionNode = new AttributeNode(text);
+						sectionNode = new FileDirective(text);
 					}
 					else
 					{
@@ -45,7 +45,7 @@ namespace Braritor.HyperDTT
 						if(rightMatch.Success)
 						{
 							includeFile = rightMatch.Result("${text}");
-							sectionNode = new FileDirective(includeFile);
+							sectionNode = new AttributeNode(includeFile);
 						}
 					}
 					break;

@@ -588,7 +588,7 @@ namespace Braritor.HyperDTT
         #endregion
         private bool LoadTemplateFile(string url)
         {
-            string src = "";
+            string src = null;
             BinaryReader reader = null;
             try
             {
@@ -606,7 +606,7 @@ namespace Braritor.HyperDTT
             catch
             {
                 if (reader != null) reader.Close();
-                src = ""; 
+                src = null; 
             }
             return LoadTemplateText(src);
         }
@@ -657,6 +657,11 @@ namespace Braritor.HyperDTT
 
                 // Decide which kind of block we are starting.
                 statementStart = tagStart + 3;
+                if (tagStart + 2 >= strLength)
+                {
+                    unterminated = true;
+                    break;
+                }
                 switch (src[tagStart + 2])
                 {
                     case '!':

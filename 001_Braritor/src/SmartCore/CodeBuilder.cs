@@ -114,7 +114,7 @@ namespace Braritor.SmartCore {
 			}
 			catch {
 				if (sr!=null) {sr.Close();}
-				sourceCode = "";
+				sourceCode = null;
 			}
 			return CompilerAssembly(options, sourceCode);
 		}
@@ -143,9 +143,9 @@ namespace Braritor.SmartCore {
 			}
 
 			if (options.Kind==CompilerKind.JSharp) {
-				cp.CompilerOptions = "/nowarn /noconfig /fast- /d:DEBUG=false";
+				cp.CompilerOptions = "/nowarn /noconfig /fast- /d:DEBUG=false ";
 				foreach(string referencedAssembly in cp.ReferencedAssemblies) {
-					cp.CompilerOptions += referencedAssembly+"\"";
+					cp.CompilerOptions += "/r:\""+referencedAssembly+"\" ";
 				}
 				cp.CompilerOptions = cp.CompilerOptions.Remove(cp.CompilerOptions.Length-1, 1);
 			}

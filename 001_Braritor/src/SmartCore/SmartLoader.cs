@@ -77,6 +77,7 @@ namespace Braritor.SmartCore {
 
 					if (null!=this.remoteLoader) { return true; }
 
+					Unload();
 					return false;
 				}
 				catch {

@@ -81,13 +81,12 @@ namespace Braritor.SmartCore
 
                 Type type = xsDoc.GetType();
 
+                // The resolver sends no credentials, and the stylesheet gets no evidence: its scripts do not run.
                 XmlResolver   xs      = new XmlUrlResolver();
- 
-                xs.Credentials  = CredentialCache.DefaultCredentials;
 
                 StringReader rs = new StringReader(styleSheet);
 
-				xsDoc.Load(new XmlTextReader(rs), xs, type.Assembly.Evidence);
+				xsDoc.Load(new XmlTextReader(rs), xs, null);
                 StringReader sri = new StringReader(input);
                 XmlTextReader inReader = new XmlTextReader(sri);
                 inReader.XmlResolver = null;

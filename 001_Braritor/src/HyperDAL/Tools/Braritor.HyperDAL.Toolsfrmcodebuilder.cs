@@ -213,6 +213,7 @@ namespace Braritor.HyperDAL.Tools
 				comboDBMaps.Enabled=false;
 
 				comboDBMaps.Items.Clear();
+				_map=null;
 
 				if(DatabaseMapMgr.DefaultMgr.LoadDocument(textMapFile.Text))
 				{
@@ -330,8 +331,9 @@ namespace Braritor.HyperDAL.Tools
 				
 				_codeBuilder.Build();
 			}
-			catch
+			catch(Exception err)
 			{
+				NotifyMessage(this, new NotifyEventArgs(err.Message));
 			}
 
 			groupFilter.Enabled	=true;

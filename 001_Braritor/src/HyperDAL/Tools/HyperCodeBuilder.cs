@@ -527,7 +527,7 @@ namespace Braritor.HyperDAL.Tools
             });
 
             Notify(message);
-            return true;
+            return iSuccess > 0 || iErrors == 0;
         }
 
         private void Notify(string info)
