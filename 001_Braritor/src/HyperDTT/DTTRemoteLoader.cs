@@ -22,7 +22,7 @@ namespace Braritor.HyperDTT
 		public void InitAssembly(DocumentProxy proxy)
 		{
 			string dllFile="";	
-			int hashCode=proxy.SoureText.GetHashCode();
+			int hashCode=proxy.SourceText.GetHashCode();
 					
 			try
 			{
@@ -57,12 +57,10 @@ namespace Braritor.HyperDTT
 							_refList=new string[1];
 						}
 
-						Type	type=this.GetType();
-											
-						_refList[proxy.References.Count]=type.Assembly.Location;
+						_refList[proxy.References.Count]=this.GetType().Assembly.Location;
 						options.ReferencedAssemblies.AddRange(_refList);
 						
-						_assembly=compiler.CompilerAssembly(options,proxy.SoureText);
+						_assembly=compiler.CompilerAssembly(options,proxy.SourceText);
 					}
 					else
 					{
@@ -104,19 +102,15 @@ namespace Braritor.HyperDTT
 			
 			if(_refList!=null)
 			{
-				string	mFile;
-				string	mName;
-				string	name2;
+				string	refName;
 				
-				foreach(string temp in _refList)
+				foreach(string fileName in _refList)
 				{
-					mFile=temp;
-					mName=Path.GetFileNameWithoutExtension(mFile).ToUpper();
-					name2=name.ToUpper();
+					refName=Path.GetFileNameWithoutExtension(fileName).ToUpper();
 
-					if(name2.IndexOf(mName)>=0)
+					if(name.ToUpper().IndexOf(refName)>=0)
 					{
-						result=Assembly.LoadFrom(mFile);
+						result=Assembly.LoadFrom(fileName);
 						break;
 					}
 				}

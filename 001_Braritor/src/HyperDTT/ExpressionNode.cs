@@ -25,7 +25,7 @@ namespace Braritor.HyperDTT
 			if(translator==null)
 				return;
 
-			translator.RenderText(this);
+			translator.RenderExpression(this);
 		}
 	}
 }

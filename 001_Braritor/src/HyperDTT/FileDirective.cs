@@ -36,7 +36,7 @@ namespace Braritor.HyperDTT
 		{
 			TemplateTranslator translator = segment as TemplateTranslator;
 			if (translator == null) { return; }
-			translator.RenderStatement(this);
+			translator.RenderInclude(this);
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace Braritor.HyperDTT
 		{
 			TemplateTranslator translator = segment as TemplateTranslator;
 			if (translator == null) { return; }
-			translator.RenderMarkup(this);
+			translator.RenderScript(this);
 		}
 	}
 }

@@ -51,7 +51,7 @@ namespace Braritor.HyperDTT
             if (options == null || name == null) return "";
             m_options = options;
             if (!LoadTemplateFile(name)) return "";
-            return PageSectionText_Document(options);
+            return TranslateDocument(options);
         }
 
         internal string TranslateText(TranslatorOptions options, string templateText)
@@ -59,10 +59,10 @@ namespace Braritor.HyperDTT
             if (options == null || templateText == null) return "";
             m_options = options;
             if (!LoadTemplateText(templateText)) return "";
-            return PageSectionText_Document(options);
+            return TranslateDocument(options);
         }
 
-        internal void RenderExpression(SourceSegment section)
+        internal void RenderContent(SourceSegment section)
         {
             ContentSegment block = section as ContentSegment;
             if (block == null) return;
@@ -141,7 +141,7 @@ namespace Braritor.HyperDTT
             }
         }
 
-        internal void RenderContent(SourceSegment section)
+        internal void RenderDeclaration(SourceSegment section)
         { 
             DeclarationSegment block = section as DeclarationSegment;
             if (block == null) return;
@@ -168,7 +168,7 @@ namespace Braritor.HyperDTT
             }
         } 
 
-        internal void RenderText(SourceSegment section)
+        internal void RenderExpression(SourceSegment section)
         {
             ExpressionNode block = section as ExpressionNode;
             if (block == null) return;
@@ -193,7 +193,7 @@ namespace Braritor.HyperDTT
             }
         }
 
-        internal void RenderStatement(SourceSegment section)
+        internal void RenderInclude(SourceSegment section)
         {
             FileDirective block = section as FileDirective;
             if (block == null) return; 
@@ -273,7 +273,7 @@ namespace Braritor.HyperDTT
             }
         }
 
-        internal void RenderMarkup(SourceSegment section)
+        internal void RenderScript(SourceSegment section)
         {
             ScriptNode block = section as ScriptNode;
             if (block == null) return;
@@ -304,8 +304,8 @@ namespace Braritor.HyperDTT
         {
             AttributeNode block = section as AttributeNode;
             if (block == null) return;
-            string buffer = "";
-            string[] statements = null;
+            string value = "";
+            string[] names = null;
             try
             {
                 string keyWord = block.AttributeName;
@@ -320,40 +320,40 @@ namespace Braritor.HyperDTT
                 }
                 else if (keyWord == string.Intern(TextDecoder.Decode("", 1082088483)))
                 {
-                    buffer = block.AttributeValue.ToLower();
-                    if (buffer == string.Intern(TextDecoder.Decode("", 944778120)))
+                    value = block.AttributeValue.ToLower();
+                    if (value == string.Intern(TextDecoder.Decode("", 944778120)))
                         m_document.Language = CompilerKind.CSharp;
-                    else if (buffer == string.Intern(TextDecoder.Decode("", 1985735179)))
+                    else if (value == string.Intern(TextDecoder.Decode("", 1985735179)))
                         m_document.Language = CompilerKind.JSharp;
-                    else if (buffer == string.Intern(TextDecoder.Decode("", 981238458)))
+                    else if (value == string.Intern(TextDecoder.Decode("", 981238458)))
                         m_document.Language = CompilerKind.VB;
                 }
                 else if (keyWord == string.Intern(TextDecoder.Decode("", 206039368)))
                 {
-                    buffer = block.AttributeValue.ToLower();
-                    if (buffer == string.Intern(TextDecoder.Decode("", 1041927180)))
+                    value = block.AttributeValue.ToLower();
+                    if (value == string.Intern(TextDecoder.Decode("", 1041927180)))
                         m_document.Kind = DocumentKind.Script;
-                    else if (buffer == string.Intern(TextDecoder.Decode("", 1900461147)))
+                    else if (value == string.Intern(TextDecoder.Decode("", 1900461147)))
                         m_document.Kind = DocumentKind.Source;
-                    else if (buffer == string.Intern(TextDecoder.Decode("", 619383029)))
+                    else if (value == string.Intern(TextDecoder.Decode("", 619383029)))
                         m_document.Kind = DocumentKind.Assembly;
                 }
                 else if (keyWord == string.Intern(TextDecoder.Decode("", 1059867990)))
                 {
-                    statements = block.AttributeValue.Split(new char[]{';'});
-                    foreach (string statement in statements)
+                    names = block.AttributeValue.Split(new char[]{';'});
+                    foreach (string name in names)
                     {
-                        if (statement.Equals("")) continue;
-                        m_document.Imports.Add(statement);
+                        if (name.Equals("")) continue;
+                        m_document.Imports.Add(name);
                     }
                 }
                 else if (keyWord == string.Intern(TextDecoder.Decode("", 53114304)))
                 {
-                    statements = block.AttributeValue.Split(new char[]{';'});
-                    foreach (string statement in statements)
+                    names = block.AttributeValue.Split(new char[]{';'});
+                    foreach (string name in names)
                     {
-                        if (statement.Equals("")) continue;
-                        m_document.References.Add(statement);
+                        if (name.Equals("")) continue;
+                        m_document.References.Add(name);
                     }
                 }
             }
@@ -361,33 +361,32 @@ namespace Braritor.HyperDTT
             {
             }
         }
-        #region "PageSectionProcessor_Document"
-        private string PageSectionText_Document(TranslatorOptions options)
+        private string TranslateDocument(TranslatorOptions options)
         {
             if (options == null) return "";
             m_options = options;
-            PageSectionProcessor_Document(options);
+            BuildDocumentSource(options);
             if (m_document.Kind == DocumentKind.None && options != null && options.SaveSource)
             {
-                string namefile = "";
+                string fileName = "";
                 switch (m_document.Language)
                 {
                     case CompilerKind.CSharp:
-                        namefile = m_document.Name + string.Intern(TextDecoder.Decode("", 1750729230));
+                        fileName = m_document.Name + string.Intern(TextDecoder.Decode("", 1750729230));
                         break;
                     case CompilerKind.JSharp:
-                        namefile = m_document.Name + string.Intern(TextDecoder.Decode("", 1312823849));
+                        fileName = m_document.Name + string.Intern(TextDecoder.Decode("", 1312823849));
                         break;
                     case CompilerKind.VB:
-                        namefile = m_document.Name + string.Intern(TextDecoder.Decode("", 1194251287));
+                        fileName = m_document.Name + string.Intern(TextDecoder.Decode("", 1194251287));
                         break;
                 }
-                string path = TextTranslatorMgr.GetFullName("", namefile);
+                string path = TextTranslatorMgr.GetFullName("", fileName);
                 TextTranslatorMgr.CreateDirectory(path);
                 try
                 {
                     StreamWriter writer = new StreamWriter(path);
-                    writer.Write(m_document.SoureText);
+                    writer.Write(m_document.SourceText);
                     writer.Flush();
                     writer.Close();
                 }
@@ -395,7 +394,7 @@ namespace Braritor.HyperDTT
                 {
                 }
             }
-            string r = "";
+            string result = "";
             m_app.Unload();
             m_app.Load(typeof(DTTRemoteLoader));
             DTTRemoteLoader loader = m_app.RemoteLoader as DTTRemoteLoader;
@@ -425,16 +424,16 @@ namespace Braritor.HyperDTT
                         {
                         }
                     }
-                    r = translator.TranslateText();
+                    result = translator.TranslateText();
                 }
             }
             m_app.Unload();
-            return r;
+            return result;
         }
 
-        private void PageSectionProcessor_Document(TranslatorOptions options)
+        private void BuildDocumentSource(TranslatorOptions options)
         {
-            m_document.SoureText = "";
+            m_document.SourceText = "";
             m_buffer.Remove(0, m_buffer.Length);
             m_document.Imports.Clear();
             m_document.References.Clear();
@@ -583,23 +582,22 @@ namespace Braritor.HyperDTT
                 }
             }
 
-            m_document.SoureText = m_buffer.ToString();
+            m_document.SourceText = m_buffer.ToString();
         }
-        #endregion
-        private bool LoadTemplateFile(string url)
+        private bool LoadTemplateFile(string fileName)
         {
             string src = null;
             BinaryReader reader = null;
             try
             {
-                if (File.Exists(url))
+                if (File.Exists(fileName))
                 {
-                    m_document.Name = Path.GetFileNameWithoutExtension(url);
+                    m_document.Name = Path.GetFileNameWithoutExtension(fileName);
                     m_document.TypeName = string.Intern(TextDecoder.Decode("", 880049435)) + m_document.Name;
-                    FileInfo page = new FileInfo(url);
-                    reader = new BinaryReader(File.Open(url, FileMode.Open, FileAccess.Read));
-                    byte[] bstr = reader.ReadBytes((int)page.Length);
-                    src = System.Text.Encoding.Default.GetString(bstr);
+                    FileInfo file = new FileInfo(fileName);
+                    reader = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read));
+                    byte[] bytes = reader.ReadBytes((int)file.Length);
+                    src = System.Text.Encoding.Default.GetString(bytes);
                     reader.Close();
                 }
             }

@@ -83,10 +83,10 @@ namespace Braritor.SmartCore {
 
 		private RuntimeCompiler()
 		{
-			AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(HandeAssemblyResolve);
+			AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(HandleAssemblyResolve);
 		}
 		
-		private Assembly HandeAssemblyResolve(object sender, ResolveEventArgs args) {
+		private Assembly HandleAssemblyResolve(object sender, ResolveEventArgs args) {
 			Assembly assembly = null;
 
 			if (dllPaths!=null) {
@@ -188,7 +188,6 @@ namespace Braritor.SmartCore {
 		}
 
 		private ICodeCompiler CreateICodeCompiler(CompilerKind kind) {
-			ICodeCompiler codeCompiler = null;
 			CodeDomProvider codeProvider = null;
 
 			switch(kind) {
@@ -199,11 +198,7 @@ namespace Braritor.SmartCore {
 
 			if (codeProvider==null) {return null;}
 			
-			codeCompiler = codeProvider.CreateCompiler();
-
-			if (codeCompiler==null) {return null;}
-
-			return codeCompiler;
+			return codeProvider.CreateCompiler();
 		}
 
 	}

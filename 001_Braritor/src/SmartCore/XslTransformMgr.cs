@@ -16,9 +16,9 @@ namespace Braritor.SmartCore
         // Validation
         public static bool ValidateXml(string input, string schema)
         {
-            XmlTextReader xml_reader = null;
-            XmlTextReader xsd_reader = null;
-            XmlValidatingReader validator_reader = null;
+            XmlTextReader xmlReader = null;
+            XmlTextReader xsdReader = null;
+            XmlValidatingReader validatingReader = null;
 
             if (input==null || schema==null) {return false;}
             
@@ -29,29 +29,29 @@ namespace Braritor.SmartCore
             try
             { 
                 // Use the Xml Text Reader to read the source file
-                xml_reader = new XmlTextReader(new StringReader(input));
+                xmlReader = new XmlTextReader(new StringReader(input));
                 // Create the Xml Validating reader
-                validator_reader = new XmlValidatingReader(xml_reader);
+                validatingReader = new XmlValidatingReader(xmlReader);
                 // Mono validates against the cached schemas only when the reader has a resolver.
-                validator_reader.XmlResolver = resolver;
+                validatingReader.XmlResolver = resolver;
                 // Create the XmlTextReader for the xsd file
-                xsd_reader = new XmlTextReader(new StringReader(schema));
+                xsdReader = new XmlTextReader(new StringReader(schema));
                 // cache the schema
-                schemaCache.Add(null, xsd_reader, resolver);
+                schemaCache.Add(null, xsdReader, resolver);
                 // set the validation type
-                validator_reader.ValidationType = ValidationType.Schema;
+                validatingReader.ValidationType = ValidationType.Schema;
                 // add in the cached schema
-                validator_reader.Schemas.Add(schemaCache);
+                validatingReader.Schemas.Add(schemaCache);
                 // read all nodes, while validating
-                while (validator_reader.Read())
+                while (validatingReader.Read())
                     continue;
                 // All done
                 return true;
             }
             catch
             {
-                if (validator_reader != null)
-                    validator_reader.Close();
+                if (validatingReader != null)
+                    validatingReader.Close();
                 return false;
             }
         }
@@ -71,31 +71,23 @@ namespace Braritor.SmartCore
         {
             try
             {
-                string     output = "";
-
                 if (input==null || styleSheet==null) {return "";}
 
                 if (schema!=null && !ValidateXml(input, schema)) { return ""; }
 
-                XslTransform  xsDoc  = new XslTransform();
-
-                Type type = xsDoc.GetType();
+                XslTransform  transform  = new XslTransform();
 
                 // The resolver sends no credentials, and the stylesheet gets no evidence: its scripts do not run.
-                XmlResolver   xs      = new XmlUrlResolver();
+                XmlResolver   resolver   = new XmlUrlResolver();
 
-                StringReader rs = new StringReader(styleSheet);
-
-				xsDoc.Load(new XmlTextReader(rs), xs, null);
-                StringReader sri = new StringReader(input);
-                XmlTextReader inReader = new XmlTextReader(sri);
+				transform.Load(new XmlTextReader(new StringReader(styleSheet)), resolver, null);
+                XmlTextReader inReader = new XmlTextReader(new StringReader(input));
                 inReader.XmlResolver = null;
-                StringWriter  wi = new StringWriter();
-                xsDoc.Transform(new XPathDocument(inReader), styleSheetArguments, wi, xs);
-                wi.Flush();
-                wi.Close();
-                output = wi.ToString();
-				return output;
+                StringWriter  writer = new StringWriter();
+                transform.Transform(new XPathDocument(inReader), styleSheetArguments, writer, resolver);
+                writer.Flush();
+                writer.Close();
+				return writer.ToString();
             }
             catch
             { 

@@ -125,8 +125,6 @@ namespace Braritor.HyperDAL.Tools
 
                 try
                 {
-                    DirectoryInfo sourceDir = new DirectoryInfo(_Location);
-
                     if (Directory.Exists(_Location) == false)
                         Directory.CreateDirectory(_Location);
                     else
@@ -396,16 +394,13 @@ namespace Braritor.HyperDAL.Tools
             Notify(frmCodeBuilder.Resources.GetString(TextDecoder.Decode("", 525980652), CultureInfo.CurrentCulture));
             Notify("");
 
-            System.Collections.Hashtable parameters;
-
             options = new TranslatorOptions();
 
             options.SaveSource = false;
             options.WorkPath = templateDir;
             options.OutputPath = targetDir;
 
-            parameters = options.Domain;
-            parameters["appNamespace"] = _Namespace;
+            options.Domain["appNamespace"] = _Namespace;
 
             options.Domain[TextDecoder.Decode("", 107733573)] = _DatabaseMap;
 

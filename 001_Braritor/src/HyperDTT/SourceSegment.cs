@@ -7,7 +7,7 @@ namespace Braritor.HyperDTT
 	internal abstract class SourceSegment : MarshalByRefObject
 	{
 		private const string includePattern = @"\s*include\s+(?<text>\S.*)";
-		private const string rightSideIncludePattern = @"\s*template\s+(?<text>\S.*)";
+		private const string templatePattern = @"\s*template\s+(?<text>\S.*)";
 
 		protected NodeKind		_type;
 		protected string		_text;
@@ -32,20 +32,17 @@ namespace Braritor.HyperDTT
 				{
 					Regex includeRegex = new Regex(includePattern, RegexOptions.Compiled);
 					Match includeMatch = includeRegex.Match(text);
-					string includeFile = "";
 					if(includeMatch.Success)
 					{
-						includeFile = includeMatch.Result("${text}");
 						sectionNode = new FileDirective(text);
 					}
 					else
 					{
-						Regex rightInclude = new Regex(rightSideIncludePattern, RegexOptions.Compiled);
-						Match rightMatch = rightInclude.Match(text);
-						if(rightMatch.Success)
+						Regex templateRegex = new Regex(templatePattern, RegexOptions.Compiled);
+						Match templateMatch = templateRegex.Match(text);
+						if(templateMatch.Success)
 						{
-							includeFile = rightMatch.Result("${text}");
-							sectionNode = new AttributeNode(includeFile);
+							sectionNode = new AttributeNode(templateMatch.Result("${text}"));
 						}
 					}
 					break;
@@ -114,13 +111,13 @@ namespace Braritor.HyperDTT
 
 		internal override void Accept(SourceSegment sectionNode)
 		{
-			TemplateTranslator doccument = sectionNode as TemplateTranslator;
-			if(doccument == null)
+			TemplateTranslator document = sectionNode as TemplateTranslator;
+			if(document == null)
 			{
 				return;
 			}
 
-			doccument.RenderExpression(this);
+			document.RenderContent(this);
 		}
 	}
 
@@ -133,13 +130,13 @@ namespace Braritor.HyperDTT
 
 		internal override void Accept(SourceSegment sectionNode)
 		{
-			TemplateTranslator doccument = sectionNode as TemplateTranslator;
-			if(doccument == null)
+			TemplateTranslator document = sectionNode as TemplateTranslator;
+			if(document == null)
 			{
 				return;
 			}
 
-			doccument.RenderContent(this);
+			document.RenderDeclaration(this);
 		}
 	}
 
@@ -201,7 +198,7 @@ namespace Braritor.HyperDTT
 			set {_typeName = value;}
 		}
 
-		public string SoureText
+		public string SourceText
 		{
 			get {return _srcText;}
 			set {_srcText = value;}
@@ -229,7 +226,7 @@ namespace Braritor.HyperDTT
 		/// Get or set the class namespaces for writing the class.
 		/// </summary>
 		/// <remarks>
-		/// The class namespaces reference to the documment namespaces which are styled in the template document.
+		/// The class namespaces reference to the document namespaces which are styled in the template document.
 		/// </remarks>
 		public StringCollection Imports
 		{

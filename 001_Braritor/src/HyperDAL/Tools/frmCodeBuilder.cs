@@ -146,18 +146,18 @@ namespace Braritor.HyperDAL.Tools
 				return;
 			}
 
-			frmCodeBuilder _form =null;
+			frmCodeBuilder form =null;
 			
 			try 
 			{
-				_form =new frmCodeBuilder();
+				form =new frmCodeBuilder();
 			}
 			catch
 			{	
-				_form=null;
+				form=null;
 			}
 
-			if(_form == null)
+			if(form == null)
 			{
 				MessageBox.Show(_resources.GetString("MSG_CONFIG_ERROR2" ,CultureInfo.CurrentCulture) ,_resources.GetString("MSG_TITLE2" ,CultureInfo.CurrentCulture) ,MessageBoxButtons.OK ,MessageBoxIcon.Information);
 
@@ -165,7 +165,7 @@ namespace Braritor.HyperDAL.Tools
 			}
 
 			System.Windows.Forms.Application.EnableVisualStyles();
-			System.Windows.Forms.Application.Run(_form);
+			System.Windows.Forms.Application.Run(form);
 		}
 
 		private void bnBrowse_Click(object sender, System.EventArgs e)
