@@ -119,23 +119,23 @@ namespace CS
 			broker.Connect();
 			IDbCommand dbCommand = broker.CreateCommand();
 			dbCommand.CommandText = "select * from Products where ProductID = 100";
-			IDataReader rd = null;
+			IDataReader reader = null;
 			try
 			{
-				rd = broker.ExecuteReader(dbCommand, false);
-				while(rd.Read())
+				reader = broker.ExecuteReader(dbCommand, false);
+				while(reader.Read())
 				{
 					// Columns are read by index in table order, so Products needs at least four. With
 					// no matching row msg stays empty.
-					msg = msg + rd[0] + " - " + rd[1] + " - " + rd[2] + " - " + rd[3] + "\r\n";
+					msg = msg + reader[0] + " - " + reader[1] + " - " + reader[2] + " - " + reader[3] + "\r\n";
 				}
 			}
 			finally
 			{
 				// The reader is closed before Disconnect because it still reads through the broker's
 				// connection.
-				if(rd != null)
-					rd.Close();
+				if(reader != null)
+					reader.Close();
 				broker.Disconnect();
 				broker.Dispose();
 			}
@@ -149,9 +149,9 @@ namespace CS
 			broker.Connect();
 			IDbCommand dbCommand = broker.CreateCommand();
 			dbCommand.CommandText = "select sum(UnitPrice) from Products";
-			object obj = broker.ExecuteScalar(dbCommand);
+			object sum = broker.ExecuteScalar(dbCommand);
 			// With no rows the sum comes back as DBNull, which appends as an empty string.
-			msg += obj;
+			msg += sum;
 			broker.Disconnect();
 			broker.Dispose();
 			MessageBox.Show(msg, "Use Sql Command");
