@@ -6,12 +6,8 @@ namespace VB
 {
     public class CustomersPersistenceObject : PersistenceObject
     {
-        /// <summary>
-        /// The constant matches the table name passed to the base constructor; change both
-        /// together.
-        /// </summary>
         public const string TABLE_NAME = "Customers";
-        public CustomersPersistenceObject() : base("Customers")
+        public CustomersPersistenceObject() : base(TABLE_NAME)
         {
         }
         /// <summary>

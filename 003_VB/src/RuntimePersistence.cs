@@ -9,8 +9,7 @@ namespace VB
             // The persistence broker is initialized before the form is created, so anything the
             // form loads can use it.
             Braritor.HyperDAL.PersistenceBroker.Initialize();
-            VB.frmMain _frmMain = new VB.frmMain();
-            System.Windows.Forms.Application.Run(_frmMain);
+            System.Windows.Forms.Application.Run(new VB.frmMain());
         }
     }
 }

@@ -11,9 +11,7 @@ namespace VB
         {
             // Runs before the form exists, since every click creates a broker.
             PersistenceBroker.Initialize();
-
-            var frm = new frmMain();
-            Application.Run(frm);
+            Application.Run(new frmMain());
         }
     }
 }

@@ -25,7 +25,7 @@ namespace VB
         protected override void Dispose(bool disposing)
         {
             if (disposing)
-                if ((components != null))
+                if (components != null)
                     components.Dispose();
             base.Dispose(disposing);
         }
@@ -126,16 +126,16 @@ namespace VB
 
         private void btnNonQuery_Click(object sender, EventArgs e)
         {
-            PersistenceBroker _broker = PersistenceBroker.CreateBroker("SampleA");
-            _broker.Connect();
+            PersistenceBroker broker = PersistenceBroker.CreateBroker("SampleA");
+            broker.Connect();
 
-            System.Data.IDbCommand cmd = _broker.CreateCommand();
+            System.Data.IDbCommand cmd = broker.CreateCommand();
             // No column list, so the four values must match the table's column count and order.
             cmd.CommandText = "insert into Products values(100, '龙井茶', '4 盒', 50.00)";
-            int rows = _broker.ExecuteNonQuery(cmd);
+            int rows = broker.ExecuteNonQuery(cmd);
 
-            _broker.Disconnect();
-            _broker.Dispose();
+            broker.Disconnect();
+            broker.Dispose();
 
             // A failed insert (product 100 saved before) tells the broker's message.
             MessageBox.Show(rows > 0 ? "Saving is done" : PersistenceBroker.PeekMessage(), "Use Sql Command");
@@ -143,29 +143,29 @@ namespace VB
 
         private void btnReader_Click(object sender, EventArgs e)
         {
-            PersistenceBroker _broker = PersistenceBroker.CreateBroker("SampleA");
-            _broker.Connect();
+            PersistenceBroker broker = PersistenceBroker.CreateBroker("SampleA");
+            broker.Connect();
 
-            System.Data.IDbCommand cmd = _broker.CreateCommand();
+            System.Data.IDbCommand cmd = broker.CreateCommand();
             cmd.CommandText = "select * from Products where ProductID = 100";
 
             // Starts null; concatenating null adds nothing, and if no row matches, the box shows
             // empty text.
             string results = null;
-            System.Data.IDataReader rdr = null;
+            System.Data.IDataReader reader = null;
             try
             {
-                rdr = _broker.ExecuteReader(cmd, false);
-                while (rdr.Read())
-                    results = results + rdr[0] + " - " + rdr[1] + " - " + rdr[2] + " - " + rdr[3] + "\r\n";
+                reader = broker.ExecuteReader(cmd, false);
+                while (reader.Read())
+                    results = results + reader[0] + " - " + reader[1] + " - " + reader[2] + " - " + reader[3] + "\r\n";
             }
             finally
             {
                 // Close the reader before disconnecting the broker it reads through.
-                if (rdr != null)
-                    rdr.Close();
-                _broker.Disconnect();
-                _broker.Dispose();
+                if (reader != null)
+                    reader.Close();
+                broker.Disconnect();
+                broker.Dispose();
             }
 
             MessageBox.Show(results, "Use Sql Command");
@@ -173,19 +173,19 @@ namespace VB
 
         private void btnScalar_Click(object sender, EventArgs e)
         {
-            PersistenceBroker _broker = PersistenceBroker.CreateBroker("SampleA");
-            _broker.Connect();
+            PersistenceBroker broker = PersistenceBroker.CreateBroker("SampleA");
+            broker.Connect();
 
-            System.Data.IDbCommand cmd = _broker.CreateCommand();
+            System.Data.IDbCommand cmd = broker.CreateCommand();
             cmd.CommandText = "select sum(UnitPrice) from Products";
 
             string results = null;
-            object obj = _broker.ExecuteScalar(cmd);
+            object sum = broker.ExecuteScalar(cmd);
             // Sum over an empty table returns DBNull, which concatenates as an empty string.
-            results = results + obj;
+            results = results + sum;
 
-            _broker.Disconnect();
-            _broker.Dispose();
+            broker.Disconnect();
+            broker.Dispose();
 
             MessageBox.Show(results, "Use Sql Command");
         }
