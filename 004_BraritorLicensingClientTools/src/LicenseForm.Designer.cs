@@ -11,10 +11,10 @@ namespace Braritor.Licensing.Client.Tools
 			this.tbLicenseFileName = new TextBox();
 			this.btnBrowse = new Button();
 			this.btnOpen = new Button();
-			this.lblActivceLicenses = new Label();
+			this.lblActiveLicenses = new Label();
 			this.cbTickets = new ComboBox();
 			this.btnRefreshTickets = new Button();
-			this.groupBox1 = new GroupBox();
+			this.groupLicenseInfo = new GroupBox();
 			this.tbActiveLicenseCode = new TextBox();
 			this.tbActiveLicensePassword = new TextBox();
 			this.btnCreateLicense = new Button();
@@ -32,8 +32,8 @@ namespace Braritor.Licensing.Client.Tools
 			this.btnOpen.Size = new Size(75, 24);
 			this.btnOpen.Click += new System.EventHandler(this.BtnOpen_Click);
 
-			this.lblActivceLicenses.Location = new Point(12, 45);
-			this.lblActivceLicenses.Size = new Size(100, 20);
+			this.lblActiveLicenses.Location = new Point(12, 45);
+			this.lblActiveLicenses.Size = new Size(100, 20);
 			this.cbTickets.DropDownStyle = ComboBoxStyle.DropDownList;
 			this.cbTickets.Location = new Point(115, 42);
 			this.cbTickets.Size = new Size(326, 21);
@@ -42,8 +42,8 @@ namespace Braritor.Licensing.Client.Tools
 			this.btnRefreshTickets.Text = "...";
 			this.btnRefreshTickets.Click += new System.EventHandler(this.BtnRefreshTickets_Click);
 
-			this.groupBox1.Location = new Point(12, 75);
-			this.groupBox1.Size = new Size(510, 110);
+			this.groupLicenseInfo.Location = new Point(12, 75);
+			this.groupLicenseInfo.Size = new Size(510, 110);
 			this.tbActiveLicenseCode.Location = new Point(10, 22);
 			this.tbActiveLicenseCode.Size = new Size(490, 20);
 			this.tbActiveLicenseCode.ReadOnly = true;
@@ -53,7 +53,7 @@ namespace Braritor.Licensing.Client.Tools
 			this.btnCreateLicense.Location = new Point(330, 76);
 			this.btnCreateLicense.Size = new Size(170, 26);
 			this.btnCreateLicense.Click += new System.EventHandler(this.BtnCreateLicense_Click);
-			this.groupBox1.Controls.AddRange(new Control[] { this.tbActiveLicenseCode, this.tbActiveLicensePassword, this.btnCreateLicense });
+			this.groupLicenseInfo.Controls.AddRange(new Control[] { this.tbActiveLicenseCode, this.tbActiveLicensePassword, this.btnCreateLicense });
 
 			this.btnClose.DialogResult = DialogResult.Cancel;
 			this.btnClose.Location = new Point(447, 195);
@@ -63,7 +63,7 @@ namespace Braritor.Licensing.Client.Tools
 			this.CancelButton = this.btnClose;
 			this.ClientSize = new Size(534, 231);
 			this.Controls.AddRange(new Control[] { this.lblLicenseFile, this.tbLicenseFileName, this.btnBrowse, this.btnOpen,
-				this.lblActivceLicenses, this.cbTickets, this.btnRefreshTickets, this.groupBox1, this.btnClose });
+				this.lblActiveLicenses, this.cbTickets, this.btnRefreshTickets, this.groupLicenseInfo, this.btnClose });
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -92,7 +92,7 @@ namespace Braritor.Licensing.Client.Tools
 		/// </summary>
 		protected GroupBox LicenseInfo
 		{
-			get { return groupBox1; }
+			get { return groupLicenseInfo; }
 		}
 	}
 }

@@ -16,11 +16,11 @@ namespace Braritor.Licensing.Client.Tools
 	{
         private const string licenseGuid="licenseGuid";
 		
-		private System.Windows.Forms.GroupBox groupBox1;
+		private System.Windows.Forms.GroupBox groupLicenseInfo;
 		private System.Windows.Forms.TextBox tbActiveLicensePassword;
 		private System.Windows.Forms.TextBox tbActiveLicenseCode;
 		private System.Windows.Forms.ComboBox cbTickets;
-		private System.Windows.Forms.Label lblActivceLicenses;
+		private System.Windows.Forms.Label lblActiveLicenses;
 		private System.Windows.Forms.Button btnRefreshTickets;
 		private System.Windows.Forms.Label lblLicenseFile;
 		private System.Windows.Forms.TextBox tbLicenseFileName;
@@ -40,10 +40,10 @@ namespace Braritor.Licensing.Client.Tools
 			
 			Text = MainForm.Resources.GetString("LicenseMaintenance", CultureInfo.CurrentCulture);
 			lblLicenseFile.Text = MainForm.Resources.GetString("LicenseFile", CultureInfo.CurrentCulture);
-			lblActivceLicenses.Text = MainForm.Resources.GetString("ActiveLicenses", CultureInfo.CurrentCulture);
+			lblActiveLicenses.Text = MainForm.Resources.GetString("ActiveLicenses", CultureInfo.CurrentCulture);
 			btnBrowse.Text = MainForm.Resources.GetString("Browse", CultureInfo.CurrentCulture);
 			btnOpen.Text = MainForm.Resources.GetString("Open", CultureInfo.CurrentCulture);
-			groupBox1.Text = MainForm.Resources.GetString("LicenseInfo", CultureInfo.CurrentCulture);
+			groupLicenseInfo.Text = MainForm.Resources.GetString("LicenseInfo", CultureInfo.CurrentCulture);
 			btnClose.Text = MainForm.Resources.GetString("Close", CultureInfo.CurrentCulture);
 			btnCreateLicense.Text = MainForm.Resources.GetString("CreateLicenseString", CultureInfo.CurrentCulture);
 
@@ -96,25 +96,23 @@ namespace Braritor.Licensing.Client.Tools
               this.cbTickets.Items.Clear();
               try
               {
-                  XmlDocument xmldoc = new XmlDocument();
-                  xmldoc.XmlResolver = null;
-                  xmldoc.Load(tbLicenseFileName.Text);
+                  XmlDocument document = new XmlDocument();
+                  document.XmlResolver = null;
+                  document.Load(tbLicenseFileName.Text);
 
-                  XmlNodeList nodelist = xmldoc.SelectNodes("/BrariTor/Products/BrariTorProduct");
+                  XmlNodeList nodes = document.SelectNodes("/BrariTor/Products/BrariTorProduct");
 
-                  foreach ( XmlNode node in nodelist )
+                  foreach ( XmlNode node in nodes )
                   {
                       try
                       {
-                          XmlAttribute temp_attribute = null; 
+                          string guid = "";
 
-                          string tmp4 = "";
+                          XmlAttribute attribute = node.Attributes[licenseGuid];
+                          if ( attribute != null )
+                             guid = attribute.Value;
 
-                          temp_attribute = node.Attributes[licenseGuid];
-                          if ( temp_attribute != null )
-                             tmp4 = temp_attribute.Value;
-
-                          cbTickets.Items.Add(tmp4); 
+                          cbTickets.Items.Add(guid); 
                       }
                       catch
                       {
@@ -169,39 +167,37 @@ namespace Braritor.Licensing.Client.Tools
 			}
 
 		  
-		  string[] strActiveLicenseInfo;
+          string[] ticket = SmartLicenseProvider.GetActiveTicket(tbLicenseFileName.Text, cbTickets.SelectedItem as string);
 
-          strActiveLicenseInfo = SmartLicenseProvider.GetActiveTicket(tbLicenseFileName.Text, cbTickets.SelectedItem as string);
-
-          tbActiveLicenseCode.Text=FormatActiveLicenseCode(strActiveLicenseInfo[0]);
-          tbActiveLicensePassword.Text=FormatActiveLicenseCode(strActiveLicenseInfo[1]);
+          tbActiveLicenseCode.Text=FormatActiveLicenseCode(ticket[0]);
+          tbActiveLicensePassword.Text=FormatActiveLicenseCode(ticket[1]);
 		}
 
 
-		private string FormatActiveLicenseCode(string codestr)
+		private string FormatActiveLicenseCode(string code)
 		{
-		  if (codestr=="")
+		  if (code=="")
 		  {
 		  	return "";
 		  }
 
-		  int no_of_char_pos = 6;
+		  int endGroupLength = 6;
 
 		  StringBuilder sb = new StringBuilder();
 
-		  sb.Append(codestr.Substring(0, no_of_char_pos));
+		  sb.Append(code.Substring(0, endGroupLength));
 		  sb.Append("-");
-		  sb.Append(codestr.Substring(no_of_char_pos, 5));
+		  sb.Append(code.Substring(endGroupLength, 5));
 		  sb.Append("-");
-		  sb.Append(codestr.Substring(no_of_char_pos + 5, 5));
+		  sb.Append(code.Substring(endGroupLength + 5, 5));
 		  sb.Append("-");
-		  sb.Append(codestr.Substring(no_of_char_pos + 10, 5));
+		  sb.Append(code.Substring(endGroupLength + 10, 5));
 		  sb.Append("-");
-		  sb.Append(codestr.Substring(no_of_char_pos + 15, 5));
+		  sb.Append(code.Substring(endGroupLength + 15, 5));
 		  sb.Append("-");
-		  sb.Append(codestr.Substring(no_of_char_pos + 20, 5));
+		  sb.Append(code.Substring(endGroupLength + 20, 5));
 		  sb.Append("-");
-		  sb.Append(codestr.Substring(no_of_char_pos + 25, no_of_char_pos));
+		  sb.Append(code.Substring(endGroupLength + 25, endGroupLength));
 
 		  return sb.ToString();
 		}

@@ -17,7 +17,7 @@ namespace Braritor.Licensing.Client.Tools
 
         #region Static Fields
 
-        private static ResourceManager bundle;
+        private static ResourceManager resources;
 
         #endregion
 
@@ -27,14 +27,14 @@ namespace Braritor.Licensing.Client.Tools
 
         static MainForm()
         {
-            bundle = new ResourceManager(BASE_NAME, typeof(MainForm).Assembly);
+            resources = new ResourceManager(BASE_NAME, typeof(MainForm).Assembly);
         }
 
         internal static ResourceManager Resources
         {
             get
             {
-                return bundle;
+                return resources;
             }
         }
 
@@ -50,11 +50,11 @@ namespace Braritor.Licensing.Client.Tools
         {
             InitializeComponent();
 
-            this.Text = bundle.GetString("MAIN_TITLE", CultureInfo.CurrentCulture);
+            this.Text = resources.GetString("MAIN_TITLE", CultureInfo.CurrentCulture);
 
-            btnConfigure.Text = bundle.GetString("BTN_CONFIGURE", CultureInfo.CurrentCulture);
-            btnLicense.Text = bundle.GetString("BTN_LICENSE", CultureInfo.CurrentCulture);
-            btnDownload.Text = bundle.GetString("BTN_DOWNLOAD", CultureInfo.CurrentCulture);
+            btnConfigure.Text = resources.GetString("BTN_CONFIGURE", CultureInfo.CurrentCulture);
+            btnLicense.Text = resources.GetString("BTN_LICENSE", CultureInfo.CurrentCulture);
+            btnDownload.Text = resources.GetString("BTN_DOWNLOAD", CultureInfo.CurrentCulture);
         }
 
         #endregion
@@ -82,27 +82,27 @@ namespace Braritor.Licensing.Client.Tools
 
         #region Event Handlers
 
-        private void CmdConfigure_Click(Object sender, EventArgs e)
+        private void BtnConfigure_Click(Object sender, EventArgs e)
         {
-            var client = new LicenseForm();
-            client.ShowDialog();
-            client.Dispose();
+            var form = new LicenseForm();
+            form.ShowDialog();
+            form.Dispose();
         }
 
-        private void CmdLicense_Click(Object sender, EventArgs e)
+        private void BtnLicense_Click(Object sender, EventArgs e)
         {
-            var client = new LicenseForm2();
-            client.ApplyMode(false);
-            client.ShowDialog();
-            client.Dispose();
+            var form = new LicenseKeyForm();
+            form.ApplyMode(false);
+            form.ShowDialog();
+            form.Dispose();
         }
 
-        private void CmdDownload_Click(Object sender, EventArgs e)
+        private void BtnDownload_Click(Object sender, EventArgs e)
         {
-            var client = new LicenseForm2();
-            client.ApplyMode(true);
-            client.ShowDialog();
-            client.Dispose();
+            var form = new LicenseKeyForm();
+            form.ApplyMode(true);
+            form.ShowDialog();
+            form.Dispose();
         }
         #endregion
 

@@ -98,17 +98,17 @@ namespace Braritor.Tests.Tools
 			string file = LicenseFiles.Write(LicenseFiles.NewPath(),
 				LicenseFiles.Licence(Guid1, "", "<Feature tag=\"Activation\" sequence=\"1\"/>"));
 			string before = File.ReadAllText(file);
-			using (var form = new LicenseForm2())
+			using (var form = new LicenseKeyForm())
 			{
 				form.ApplyMode(activation);
-				Assert.Equal(new[] { "Please choose a license." }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
+				Assert.Equal(new[] { "Please choose a license." }, ClickAnswering(form, typeof(LicenseKeyForm), "BtnApply_Click"));
 
 				OpenLicenceFile(form, file);
 				Field<ComboBox>(form, "cbTickets").SelectedIndex = 0;
-				Assert.Equal(new[] { "Please enter the key." }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
+				Assert.Equal(new[] { "Please enter the key." }, ClickAnswering(form, typeof(LicenseKeyForm), "BtnApply_Click"));
 
 				Behind.Set(form, "tbKey", new TextBox { Text = "QQQQQ-WWWWW" });
-				Assert.Equal(new[] { "The key does not fit the license." }, ClickAnswering(form, typeof(LicenseForm2), "BtnApply_Click"));
+				Assert.Equal(new[] { "The key does not fit the license." }, ClickAnswering(form, typeof(LicenseKeyForm), "BtnApply_Click"));
 			}
 			Assert.Equal(before, File.ReadAllText(file));
 		}

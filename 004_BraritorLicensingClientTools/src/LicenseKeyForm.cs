@@ -9,14 +9,14 @@ namespace Braritor.Licensing.Client.Tools
 	/// <summary>
 	/// Applies a serial number or an activation key to a licence of a licence file.
 	/// </summary>
-	public class LicenseForm2 : LicenseForm
+	public class LicenseKeyForm : LicenseForm
 	{
 		private Label lblKey;
 		private TextBox tbKey;
 		private Button btnApply;
 		private bool activation;
 
-		public LicenseForm2()
+		public LicenseKeyForm()
 		{
 			lblKey = new Label();
 			lblKey.Location = new Point(10, 25);
