@@ -12,10 +12,10 @@ namespace Braritor.Licensing.Client
 		#region Private Fields
 
 		private const String LICENSEGUIDKEY = "licenseGuid";
-		private static Hashtable _LicenseBuilders;
+		private static Hashtable _instances;
 		private bool _hasChanged;
-		private String _AccessID;
-		LicenseCollection _licensesInfo;
+		private String _loadedFile;
+		LicenseCollection _licenses;
 		private Mutex _globalMutex;
 
 		#endregion
@@ -24,17 +24,17 @@ namespace Braritor.Licensing.Client
 
 		static LicenseStore()
 		{
-			if (_LicenseBuilders == null)
+			if (_instances == null)
 			{
-				_LicenseBuilders = new Hashtable();
+				_instances = new Hashtable();
 			};
 		}
 
 		private LicenseStore()
 		{
 			_hasChanged = false;
-			_AccessID = "";
-			_licensesInfo = new LicenseCollection();
+			_loadedFile = "";
+			_licenses = new LicenseCollection();
 			_globalMutex = new Mutex();
 		}
 
@@ -46,7 +46,7 @@ namespace Braritor.Licensing.Client
 		{
 			get 
 			{
-				return _LicenseBuilders;
+				return _instances;
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace Braritor.Licensing.Client
 		{
 			get 
 			{
-				return _AccessID;
+				return _loadedFile;
 			}
 		}
 
@@ -74,7 +74,7 @@ namespace Braritor.Licensing.Client
 		{
 			get 
 			{
-				return _licensesInfo;
+				return _licenses;
 			}
 		}
 
@@ -163,31 +163,31 @@ namespace Braritor.Licensing.Client
 
 		internal static String ResolveFilePath(String path)
 		{
-			String full_path = "";
+			String fullPath = "";
 			String dir = "";
-			String root_path;
+			String rootPath;
 			
 			if ("" == path)
 			{
 				return "";
 			}
 
-			full_path = path;
+			fullPath = path;
 			try
 			{
-				root_path = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory);
+				rootPath = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory);
 
 				//Checking if it needs a root path
-				if (Path.GetDirectoryName(full_path) == "")
+				if (Path.GetDirectoryName(fullPath) == "")
 				{
-					full_path = root_path + "\\" + full_path;
+					fullPath = rootPath + "\\" + fullPath;
 				}
 
 				//Making the  full path
-				full_path = Path.GetFullPath(full_path);
+				fullPath = Path.GetFullPath(fullPath);
 
 				//Translating the path
-				dir = Path.GetDirectoryName(full_path);
+				dir = Path.GetDirectoryName(fullPath);
 
 				//Checking if exists
 				if (Directory.Exists(dir) == false)
@@ -195,7 +195,7 @@ namespace Braritor.Licensing.Client
 					Directory.CreateDirectory(dir);
 				}
 
-				return full_path;
+				return fullPath;
 			}
 			catch (Exception e)
 			{
@@ -212,8 +212,8 @@ namespace Braritor.Licensing.Client
 		internal void Reset()
 		{
 			_hasChanged = false;
-			_AccessID = "";
-			_licensesInfo.Clear();
+			_loadedFile = "";
+			_licenses.Clear();
 		}
 
 		
@@ -233,24 +233,23 @@ namespace Braritor.Licensing.Client
 
 				XmlNodeList nodes = doc.SelectNodes(SmartLicense.XMLTAG_GLOBAL + '/' + SmartLicense.XMLTAG_LICENSE);
 
-				foreach (XmlNode n in nodes)
+				foreach (XmlNode node in nodes)
 				{
 					try
 					{
-						XmlAttribute guid_Attr = null;
 						String guid = "";
-						guid_Attr = n.Attributes[LicenseStore.LICENSEGUIDKEY];
+						XmlAttribute guidAttribute = node.Attributes[LicenseStore.LICENSEGUIDKEY];
 
-						if (guid_Attr != null)
+						if (guidAttribute != null)
 						{
-							guid = guid_Attr.Value;
+							guid = guidAttribute.Value;
 						}
 
 						SmartLicense license = new SmartLicense(this, guid);
 
-						license.ReadXml(n);
+						license.ReadXml(node);
 
-						int index = _licensesInfo.Add(license);
+						_licenses.Add(license);
 
 					}
 					catch (Exception e)
@@ -266,7 +265,7 @@ namespace Braritor.Licensing.Client
 				}
 
 				_hasChanged = false;
-				_AccessID = licenseFile;
+				_loadedFile = licenseFile;
 				return true;
 			}
 			catch (Exception e)
@@ -281,24 +280,22 @@ namespace Braritor.Licensing.Client
 		{
 			try
 			{
-				XmlNode license_node = null;
-
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml (SmartLicense.XMLNODE_GLOBAL);
 
-				license_node = doc.SelectSingleNode(SmartLicense.XMLTAG_GLOBAL + '/' + SmartLicense.XMLTAG_LICENSES);
+				XmlNode licensesNode = doc.SelectSingleNode(SmartLicense.XMLTAG_GLOBAL + '/' + SmartLicense.XMLTAG_LICENSES);
 
-				foreach (SmartLicense license in _licensesInfo)
+				foreach (SmartLicense license in _licenses)
 				{
 					XmlElement xmlLicense = license.ToXml(doc);
-					license_node.AppendChild (xmlLicense);
+					licensesNode.AppendChild (xmlLicense);
 				}
 
 				String translatedPath = ResolveFilePath(licenseFile);
 				doc.Save (translatedPath);
 				
 				_hasChanged = false;
-				_AccessID = licenseFile;
+				_loadedFile = licenseFile;
 				return true;
 			}
 			catch (Exception e)
@@ -313,9 +310,9 @@ namespace Braritor.Licensing.Client
 		{
 			try
 			{
-				if ( !_licensesInfo.Contains(license.LicenseGuid) )
+				if ( !_licenses.Contains(license.LicenseGuid) )
 				{
-					_licensesInfo.Add(license);
+					_licenses.Add(license);
 					_hasChanged = true;
 					return true;
 				}
@@ -334,8 +331,8 @@ namespace Braritor.Licensing.Client
 
 			try
 			{
-				int index = _licensesInfo.IndexOf(guid);
-				_licensesInfo.RemoveAt(index);
+				int index = _licenses.IndexOf(guid);
+				_licenses.RemoveAt(index);
 				_hasChanged = true;
 				return true;
 			}
