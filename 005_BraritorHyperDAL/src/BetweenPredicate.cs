@@ -8,18 +8,18 @@ namespace Braritor.HyperDAL
 	/// </summary>
 	public class BetweenPredicate : PredicateNode
 	{
-		private bool _excl;
+		private bool _exclude;
 
 		internal BetweenPredicate(CriteriaNode parentNode, PersistenceObject persistenceObject) : base ( parentNode, persistenceObject )
 		{
 			_kind = PredicateKind.BetweenPredicate;
-			_excl = false;
+			_exclude = false;
 		}
 
 		public bool IsExclude
 		{
-			set{_excl = value;}
-			get{return _excl;}
+			set{_exclude = value;}
+			get{return _exclude;}
 		}
 		internal override string GetCommandText(ConnectionKind connectionKind)
 		{
@@ -32,7 +32,7 @@ namespace Braritor.HyperDAL
 			{
 				sbSql.Append(field.ColumnDefinition.MarkName);
 
-				if(this._excl)
+				if(this._exclude)
 					sbSql.Append(" NOT ");
 
 				switch(connectionKind)
@@ -70,26 +70,26 @@ namespace Braritor.HyperDAL
 			if(field == null)
 				return false;
 
-			ColumnMap clmnMap = field.ColumnDefinition;
+			ColumnMap columnMap = field.ColumnDefinition;
 
 			sqlParam = command.CreateParameter();
 			switch(connectionKind)
 			{
 				case ConnectionKind.ORA:
-					sqlParam.ParameterName = ":"+ clmnMap.MarkName;
+					sqlParam.ParameterName = ":"+ columnMap.MarkName;
 					break;
 				case ConnectionKind.SQL:
-					sqlParam.ParameterName = "@"+ clmnMap.MarkName;
+					sqlParam.ParameterName = "@"+ columnMap.MarkName;
 					break;
 				default:
 					sqlParam.ParameterName = "?";
 					break;
 			}
-			sqlParam.SourceColumn = clmnMap.MarkName;
-			sqlParam.DbType = clmnMap.DbDataType;
-			sqlParam.Size = clmnMap.Size;
-			sqlParam.Precision = System.Convert.ToByte(clmnMap.Precision);
-			sqlParam.Scale = System.Convert.ToByte(clmnMap.Scale);
+			sqlParam.SourceColumn = columnMap.MarkName;
+			sqlParam.DbType = columnMap.DbDataType;
+			sqlParam.Size = columnMap.Size;
+			sqlParam.Precision = System.Convert.ToByte(columnMap.Precision);
+			sqlParam.Scale = System.Convert.ToByte(columnMap.Scale);
 			sqlParam.Value = ((object[])this._values)[0];
 
 			if(sqlParam.Value == null)
@@ -101,20 +101,20 @@ namespace Braritor.HyperDAL
 			switch(connectionKind)
 			{
 				case ConnectionKind.ORA:
-					sqlParam.ParameterName = ":"+clmnMap.MarkName+Const.HDAL_BETWEEN_ALIAS;
+					sqlParam.ParameterName = ":"+columnMap.MarkName+Const.HDAL_BETWEEN_ALIAS;
 					break;
 				case ConnectionKind.SQL:
-					sqlParam.ParameterName = "@"+clmnMap.MarkName+Const.HDAL_BETWEEN_ALIAS;
+					sqlParam.ParameterName = "@"+columnMap.MarkName+Const.HDAL_BETWEEN_ALIAS;
 					break;
 				default:
 					sqlParam.ParameterName = "?";
 					break;
 			}
-			sqlParam.SourceColumn = clmnMap.MarkName;
-			sqlParam.DbType = clmnMap.DbDataType;
-			sqlParam.Size = clmnMap.Size;
-			sqlParam.Precision = System.Convert.ToByte(clmnMap.Precision);
-			sqlParam.Scale = System.Convert.ToByte(clmnMap.Scale);
+			sqlParam.SourceColumn = columnMap.MarkName;
+			sqlParam.DbType = columnMap.DbDataType;
+			sqlParam.Size = columnMap.Size;
+			sqlParam.Precision = System.Convert.ToByte(columnMap.Precision);
+			sqlParam.Scale = System.Convert.ToByte(columnMap.Scale);
 			sqlParam.Value = ((object[])this._values)[1];
 
 			if(sqlParam.Value == null)

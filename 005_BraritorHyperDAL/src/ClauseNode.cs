@@ -7,7 +7,7 @@ namespace Braritor.HyperDAL
 		//是否存在连续的两个非逻辑值
 		private bool _isTwoCriteria;
 		//节点的子节点
-		private CriteriaNodeCollection _hdNodeCollection;
+		private CriteriaNodeCollection _criteriaNodes;
 
 		//构造函数
 		internal ClauseNode(CriteriaNode parentNode) : base (parentNode) 
@@ -19,7 +19,7 @@ namespace Braritor.HyperDAL
 			//初始化_isTwoCriteria为false
 			_isTwoCriteria = false;
 			//初始化节点子集合
-			_hdNodeCollection = new CriteriaNodeCollection();
+			_criteriaNodes = new CriteriaNodeCollection();
 		}
 
 		/// <summary>
@@ -40,7 +40,7 @@ namespace Braritor.HyperDAL
 		/// </summary>
 		public CriteriaNodeCollection  CriteriaNodes
 		{
-			get{return _hdNodeCollection;}
+			get{return _criteriaNodes;}
 		}
 
 		//判定子节点集合中的节点顺序是否有误
@@ -57,7 +57,7 @@ namespace Braritor.HyperDAL
 						//恢复
 						_isTwoCriteria = false;
 						//加入现有的关系表达式
-						_hdNodeCollection.Add(addNode);
+						_criteriaNodes.Add(addNode);
 						//正常退出
 						return true;
 					}
@@ -74,17 +74,17 @@ namespace Braritor.HyperDAL
 					//重置
 					_isTwoCriteria = true;
 					//增加此节点到节点集合中
-					_hdNodeCollection.Add(addNode);
+					_criteriaNodes.Add(addNode);
 					//正常退出
 					return true;
 			}
 		}
 
 		//创建SQL语句（连接方式设置为解析式）
-		internal override void AcceptVisitor(PersistenceCriteria hdCriteria)
+		internal override void AcceptVisitor(PersistenceCriteria criteria)
 		{
 			//加入条件语句
-			hdCriteria.ProcessClauseNode(this);
+			criteria.ProcessClauseNode(this);
 		}
 
 	}

@@ -160,27 +160,27 @@ namespace Braritor.HyperDAL
 			{
 				if( CacheStore.ObjectCache == null )
 				{
-					Hashtable jh_table = new Hashtable(38, .5f);
-					jh_table.Add(String.Intern("System.Int64"),		0);
-					jh_table.Add(String.Intern("System.Boolean"),	1);
-					jh_table.Add(String.Intern("System.Int16"),		2);
-					jh_table.Add(String.Intern("System.Int32"),		3);
-					jh_table.Add(String.Intern("System.Single"),	4);
-					jh_table.Add(String.Intern("System.Double"),	5);
-					jh_table.Add(String.Intern("System.Decimal"),	6);
-					jh_table.Add(String.Intern("System.DateTime"),	7);
-					jh_table.Add(String.Intern("System.Guid"),		8);
-					jh_table.Add(String.Intern("System.Byte[]"),	9);
-					jh_table.Add(String.Intern("System.Byte"),		10);
-					jh_table.Add(String.Intern("System.String"),	11);
-					jh_table.Add(String.Intern("System.Char"),		12);
-					jh_table.Add(String.Intern("System.SByte"),		13);
-					jh_table.Add(String.Intern("System.UInt16"),	14);
-					jh_table.Add(String.Intern("System.UInt32"),	15);
-					jh_table.Add(String.Intern("System.UInt64"),	16);
-					jh_table.Add(String.Intern("System.Object"),	17);
+					Hashtable typeCodes = new Hashtable(38, .5f);
+					typeCodes.Add(String.Intern("System.Int64"),		0);
+					typeCodes.Add(String.Intern("System.Boolean"),	1);
+					typeCodes.Add(String.Intern("System.Int16"),		2);
+					typeCodes.Add(String.Intern("System.Int32"),		3);
+					typeCodes.Add(String.Intern("System.Single"),	4);
+					typeCodes.Add(String.Intern("System.Double"),	5);
+					typeCodes.Add(String.Intern("System.Decimal"),	6);
+					typeCodes.Add(String.Intern("System.DateTime"),	7);
+					typeCodes.Add(String.Intern("System.Guid"),		8);
+					typeCodes.Add(String.Intern("System.Byte[]"),	9);
+					typeCodes.Add(String.Intern("System.Byte"),		10);
+					typeCodes.Add(String.Intern("System.String"),	11);
+					typeCodes.Add(String.Intern("System.Char"),		12);
+					typeCodes.Add(String.Intern("System.SByte"),		13);
+					typeCodes.Add(String.Intern("System.UInt16"),	14);
+					typeCodes.Add(String.Intern("System.UInt32"),	15);
+					typeCodes.Add(String.Intern("System.UInt64"),	16);
+					typeCodes.Add(String.Intern("System.Object"),	17);
 					
-					CacheStore.ObjectCache	= jh_table;
+					CacheStore.ObjectCache	= typeCodes;
 				}
 				
 				DbType dbtype = DbType.Object;

@@ -70,7 +70,7 @@ namespace Braritor.HyperDAL
 		public abstract string GetConnectionString(bool useCipher);
 		#endregion
 
-		private bool _bDisposed =false;
+		private bool _disposed =false;
 		private SmartLicense _license;
 
 		#region [Static method]
@@ -408,8 +408,8 @@ namespace Braritor.HyperDAL
 		/// <returns>database table names</returns>
 		public string[] GetDatabaseTableNames( )
 		{
-			string[] ss = null;
-			DataTable dt = null;
+			string[] tableNames = null;
+			DataTable schemaTable = null;
 
 			if (_connectionKind != ConnectionKind.OLE)
 			{
@@ -423,18 +423,18 @@ namespace Braritor.HyperDAL
 				conn.ConnectionString = GetConnectionString( );
 				conn.Open();
 
-				dt = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables,
+				schemaTable = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables,
 					new object[] { null, null, null, "TABLE" });
 				conn.Close();
 
-				ss = new string[dt.Rows.Count];
+				tableNames = new string[schemaTable.Rows.Count];
 
-				for (int i = 0; i < dt.Rows.Count; i++)
+				for (int i = 0; i < schemaTable.Rows.Count; i++)
 				{
-					DataRow dr = dt.Rows[i];
-					string sz;
-					sz = dr["TABLE_NAME"] as string;
-					ss[i] = sz == null ? "" : sz;
+					DataRow row = schemaTable.Rows[i];
+					string tableName;
+					tableName = row["TABLE_NAME"] as string;
+					tableNames[i] = tableName == null ? "" : tableName;
 				}
 			}
 			catch (Exception ex)
@@ -446,9 +446,9 @@ namespace Braritor.HyperDAL
 				{
 					conn.Close();
 				}
-				ss = null;
+				tableNames = null;
 			}
-			return ss;
+			return tableNames;
 		}
 		#endregion
 
@@ -905,8 +905,7 @@ namespace Braritor.HyperDAL
 
 				ICryptoTransform encrypter = des.CreateEncryptor();
 				byte[] encBytes = encrypter.TransformFinalBlock( bytesData, 0, bytesData.Length );
-				string encString = Convert.ToBase64String(encBytes);
-				return encString;
+				return Convert.ToBase64String(encBytes);
 			}
 			catch(Exception ex)
 			{
@@ -965,7 +964,7 @@ namespace Braritor.HyperDAL
 
 		private void Dispose(bool disposing)
 		{
-			if (!this._bDisposed)
+			if (!this._disposed)
 			{
 				if ( this._license != null )
 				{
@@ -973,7 +972,7 @@ namespace Braritor.HyperDAL
 					this._license = null;
 				}
 
-				this._bDisposed = true;
+				this._disposed = true;
 			}
 		}
 

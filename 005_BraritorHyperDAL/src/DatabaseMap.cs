@@ -219,7 +219,7 @@ namespace Braritor.HyperDAL{
 					//relation map is complete relative to parent table.
 					ColumnMapCollection columns = rm.ParentTable.ColumnMaps;
 					ColumnMap treeSourceColumn = null; ColumnMap treeDestinationColumn = null;
-					KeyMap km = null;
+					KeyMap keyMap = null;
 					string sourceColumn = null; string destinationColumn = null;
 					for(int i=0; i<parentColumnNames.Length; i++){
 						sourceColumn = parentColumnNames[i];
@@ -227,10 +227,10 @@ namespace Braritor.HyperDAL{
 						treeSourceColumn = columns[sourceColumn];
 						if(rm.ChildTable != null){treeDestinationColumn = rm.ChildTable.ColumnMaps[destinationColumn];}
 						if(treeSourceColumn == null || treeDestinationColumn == null){continue;}
-						km = new KeyMap(rm);
-						km.ParentColumnWriter = treeSourceColumn;
-						km.ChildColumnWriter = treeDestinationColumn;
-						rm.KeyMaps.Add(km);
+						keyMap = new KeyMap(rm);
+						keyMap.ParentColumnWriter = treeSourceColumn;
+						keyMap.ChildColumnWriter = treeDestinationColumn;
+						rm.KeyMaps.Add(keyMap);
 						if(rm.ChildTable == null){
 							treeDestinationColumn = null; treeSourceColumn = null;
 						}
@@ -344,27 +344,24 @@ namespace Braritor.HyperDAL{
 		/// <param name="element">The DatabaseMap element containing the required database map information.</param>
 		internal void LoadXml(XmlNode element){
 			try{
-				XmlAttribute xa = null;
-				xa = element.Attributes[string.Intern(StringDecoder.DecodeString("", 1841236381))];
-				if(xa != null){_databaseVendor = xa.Value;}
-				xa = element.Attributes[string.Intern(StringDecoder.DecodeString("", 119506440))];
-				if(xa != null){_databaseVersion = xa.Value;}
+				XmlAttribute attribute = null;
+				attribute = element.Attributes[string.Intern(StringDecoder.DecodeString("", 1841236381))];
+				if(attribute != null){_databaseVendor = attribute.Value;}
+				attribute = element.Attributes[string.Intern(StringDecoder.DecodeString("", 119506440))];
+				if(attribute != null){_databaseVersion = attribute.Value;}
 				string name = "";
-				XmlNode xn = null;
 				TableMap table = null;
 				foreach(XmlNode node in element.SelectNodes(string.Intern(StringDecoder.DecodeString("", 982890219)))){
-					xn = node;
-					name = xn.Attributes[string.Intern(StringDecoder.DecodeString("", 1459576334))].Value;
+					name = node.Attributes[string.Intern(StringDecoder.DecodeString("", 1459576334))].Value;
 					table = new TableMap(name, this);
-					table.LoadFromXml(xn);
+					table.LoadFromXml(node);
 					_tables.Add(table);
 				}
 				RelationMap rm = null;
 				foreach(XmlNode node in element.SelectNodes(string.Intern(StringDecoder.DecodeString("", 930155686)))){
-					xn = node;
-					name = xn.Attributes[string.Intern(StringDecoder.DecodeString("", 2132109862))].Value;
+					name = node.Attributes[string.Intern(StringDecoder.DecodeString("", 2132109862))].Value;
 					rm = new RelationMap(name, this);
-					rm.LoadFromXml(xn);
+					rm.LoadFromXml(node);
 					_relations.Add(rm);
 				}
 			}

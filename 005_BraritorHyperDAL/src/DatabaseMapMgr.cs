@@ -425,24 +425,24 @@ namespace Braritor.HyperDAL
                 {
                     try
                     {
-                        DatabaseMap tempDBMap;
-                        string tempDBMapName;
-                        XmlAttribute tempDBMapNameAttr;
-                        tempDBMapName = "";
-                        tempDBMapNameAttr = child.Attributes[ string.Intern( "name" ) ];
-                        if(tempDBMapNameAttr == null)
+                        DatabaseMap databaseMap;
+                        string mapName;
+                        XmlAttribute nameAttribute;
+                        mapName = "";
+                        nameAttribute = child.Attributes[ string.Intern( "name" ) ];
+                        if(nameAttribute == null)
                         {
-                            tempDBMapName = "";
+                            mapName = "";
                         }
                         else
                         {
-                            tempDBMapName = tempDBMapNameAttr.Value;
+                            mapName = nameAttribute.Value;
                         }
-                        tempDBMap = DatabaseMap.CreateDatabaseMap( tempDBMapName );
-                        if( tempDBMap != null )
+                        databaseMap = DatabaseMap.CreateDatabaseMap( mapName );
+                        if( databaseMap != null )
                         {
-                            tempDBMap.LoadXml( child );
-                            this.pDatabaseMaps.Add( tempDBMap );
+                            databaseMap.LoadXml( child );
+                            this.pDatabaseMaps.Add( databaseMap );
                         }
                     }
                     catch( System.Exception e2 )
@@ -643,9 +643,9 @@ namespace Braritor.HyperDAL
                 }
 
                 if( !this.pDatabaseMaps.ContainsName( databaseMap.Name ) ) return false;
-                DatabaseMap tempDBMap = this.pDatabaseMaps[ databaseMap.Name ];
+                DatabaseMap storedMap = this.pDatabaseMaps[ databaseMap.Name ];
 
-                tempDBMap.UpdateDatabaseMap( databaseMap );
+                storedMap.UpdateDatabaseMap( databaseMap );
                 this.pIsDirty = true;
                 return true;
             }

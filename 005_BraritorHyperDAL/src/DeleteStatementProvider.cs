@@ -10,11 +10,11 @@ namespace Braritor.HyperDAL {
 
 		internal override string BuildStatement(Record table, ConnectionKind connectionKind) {
 			StringBuilder clause = new StringBuilder();
-			StringBuilder temp;
+			StringBuilder statementBuilder;
 
 			string lowerTableName = table.TableName.ToLower();
-			if(_statments[lowerTableName] != null) 
-				return _statments[lowerTableName];
+			if(_statements[lowerTableName] != null) 
+				return _statements[lowerTableName];
 
 			string param;
 			for(int i=0; i < table.Columns.Count; ++i) {
@@ -38,13 +38,13 @@ namespace Braritor.HyperDAL {
 			}
 
 			clause.Remove(clause.Length - 5, 5);
-			temp = new StringBuilder();
-			temp.Append(_TEMPLATE);
-			temp.Replace("{table}", table.TableName);
-			temp.Replace("{filters}", clause.ToString());
+			statementBuilder = new StringBuilder();
+			statementBuilder.Append(_TEMPLATE);
+			statementBuilder.Replace("{table}", table.TableName);
+			statementBuilder.Replace("{filters}", clause.ToString());
 			
-			_statments[lowerTableName] = temp.ToString();
-			return _statments[lowerTableName];
+			_statements[lowerTableName] = statementBuilder.ToString();
+			return _statements[lowerTableName];
 		}				
 	}
 }

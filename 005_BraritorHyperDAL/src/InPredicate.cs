@@ -34,22 +34,22 @@ namespace Braritor.HyperDAL {
 			FieldValue field = _persistenceObject.ClassMap.Columns[_attributeName];
 			
 			if(field != null) {
-				ColumnMap temp = field.ColumnDefinition;
-				inBuilder.Append(temp.MarkName);
+				ColumnMap columnMap = field.ColumnDefinition;
+				inBuilder.Append(columnMap.MarkName);
 				if(_exclude) inBuilder.Append(" NOT");
 				inBuilder.Append(" IN (");
 
 				switch (connectionKind) {
 					case ConnectionKind.ORA:
 						for(int i = 0; i < _values.Length; ++i){
-							inBuilder.Append(string.Concat(" :", temp.MarkName, "_", i));
+							inBuilder.Append(string.Concat(" :", columnMap.MarkName, "_", i));
 							if(i < _values.Length - 1)
 								inBuilder.Append(", ");
 						}
 						break;
 					case ConnectionKind.SQL:
 						for(int i = 0; i < _values.Length; ++i){
-							inBuilder.Append(string.Concat(" @", temp.MarkName, "_", i));
+							inBuilder.Append(string.Concat(" @", columnMap.MarkName, "_", i));
 							if(i < _values.Length - 1)
 								inBuilder.Append(", ");
 						}
@@ -76,7 +76,7 @@ namespace Braritor.HyperDAL {
 
 			FieldValue field = _persistenceObject.ClassMap.Columns[_attributeName];
 			if(field == null) return false;
-			ColumnMap temp = field.ColumnDefinition;
+			ColumnMap columnMap = field.ColumnDefinition;
 
 			IDbDataParameter parameter = null;
 			
@@ -85,21 +85,21 @@ namespace Braritor.HyperDAL {
 
 				switch (connectionKind) {
 					case ConnectionKind.ORA:
-						parameter.ParameterName = string.Concat(temp.MarkName, "_", i);
+						parameter.ParameterName = string.Concat(columnMap.MarkName, "_", i);
 						break;
 					case ConnectionKind.SQL:
-						parameter.ParameterName = string.Concat("@", temp.MarkName, "_", i);
+						parameter.ParameterName = string.Concat("@", columnMap.MarkName, "_", i);
 						break;
 					default:
 						parameter.ParameterName = " ?";
 						break;
 				}
 
-				parameter.SourceColumn = temp.MarkName;
-				parameter.DbType = temp.DbDataType;
-				parameter.Size = temp.Size;
-				parameter.Precision = Convert.ToByte(temp.Precision);
-				parameter.Scale = Convert.ToByte(temp.Scale);
+				parameter.SourceColumn = columnMap.MarkName;
+				parameter.DbType = columnMap.DbDataType;
+				parameter.Size = columnMap.Size;
+				parameter.Precision = Convert.ToByte(columnMap.Precision);
+				parameter.Scale = Convert.ToByte(columnMap.Scale);
 				parameter.Value = _values[i];
 
 				if(parameter.Value == null) parameter.Value = System.DBNull.Value;

@@ -11,12 +11,12 @@ namespace Braritor.HyperDAL {
 		internal override string BuildStatement(Record table, ConnectionKind connectionKind) {
 
 			StringBuilder clause = new StringBuilder();
-			StringBuilder temp = new StringBuilder();
+			StringBuilder columnsBuilder = new StringBuilder();
 			StringBuilder parameters = new StringBuilder();
 			string lowerTableName = table.TableName.ToLower();
 
-			if(_statments[lowerTableName] != null)
-				return _statments[lowerTableName];
+			if(_statements[lowerTableName] != null)
+				return _statements[lowerTableName];
 
 			for(int i=0; i < table.Columns.Count; ++i) {
 				if(table.Columns[i].ColumnDefinition.AutoIncrement) continue;
@@ -37,24 +37,24 @@ namespace Braritor.HyperDAL {
 						break;
 				}
 
-				temp.Append(table.Columns[i].ColumnDefinition.MarkName);
-				temp.Append(", ");
+				columnsBuilder.Append(table.Columns[i].ColumnDefinition.MarkName);
+				columnsBuilder.Append(", ");
 				clause.Append(parameters);
 				clause.Append(", ");
 			}
 
-			temp.Remove(temp.Length - 2, 2);
+			columnsBuilder.Remove(columnsBuilder.Length - 2, 2);
 			clause.Remove(clause.Length - 2, 2);
 
 			StringBuilder SQLBuilder = new StringBuilder();
 
 			SQLBuilder.Append(_TEMPLATE);
 			SQLBuilder.Replace("{table}", table.TableName);
-			SQLBuilder.Replace("{columns}", temp.ToString());
+			SQLBuilder.Replace("{columns}", columnsBuilder.ToString());
 			SQLBuilder.Replace("{values}", clause.ToString());
 
-			_statments[lowerTableName] = SQLBuilder.ToString();
-			return _statments[lowerTableName];
+			_statements[lowerTableName] = SQLBuilder.ToString();
+			return _statements[lowerTableName];
 		}
 	}
 } 

@@ -62,15 +62,15 @@ namespace Braritor.HyperDAL {
 			return key;
 		}
 
-		internal bool LoadFromXml(System.Xml.XmlNode keyMapNodeRedux) {
+		internal bool LoadFromXml(System.Xml.XmlNode keyMapNode) {
 			try {
-				if(keyMapNodeRedux.Name != "childColumn") return false;
+				if(keyMapNode.Name != "childColumn") return false;
 				if(_relation == null) return false;
 				//Set the parentcolumn
 				if(_relation.ParentTable != null)
-					_parentColumn = _relation.ParentTable.ColumnMaps[keyMapNodeRedux.Attributes["parentColumn"].Value];
+					_parentColumn = _relation.ParentTable.ColumnMaps[keyMapNode.Attributes["parentColumn"].Value];
 				if(_relation.ChildTable != null)
-					_childColumn = _relation.ChildTable.ColumnMaps[keyMapNodeRedux.Attributes[StringDecoder.DecodeString("", 1465863672)].Value];
+					_childColumn = _relation.ChildTable.ColumnMaps[keyMapNode.Attributes[StringDecoder.DecodeString("", 1465863672)].Value];
 				return true;
 			}
 			catch(Exception app) {
@@ -83,17 +83,17 @@ namespace Braritor.HyperDAL {
 		internal XmlElement ToXml(XmlDocument document) {
 			if(document == null) return null;
 
-			XmlElement keyMapNodeRedux = document.CreateElement("childColumn");
+			XmlElement keyMapNode = document.CreateElement("childColumn");
 
 			if(_parentColumn != null)
-				keyMapNodeRedux.SetAttribute("parentColumn", _parentColumn.Name);
-			else keyMapNodeRedux.SetAttribute("parentColumn","");
+				keyMapNode.SetAttribute("parentColumn", _parentColumn.Name);
+			else keyMapNode.SetAttribute("parentColumn","");
 
 			if(_childColumn != null)
-				keyMapNodeRedux.SetAttribute("childColumn", _childColumn.Name);
-			else keyMapNodeRedux.SetAttribute("childColumn","");
+				keyMapNode.SetAttribute("childColumn", _childColumn.Name);
+			else keyMapNode.SetAttribute("childColumn","");
 
-			return keyMapNodeRedux;
+			return keyMapNode;
 		}
 		
 		#region IDisposable Members

@@ -9,12 +9,12 @@ namespace Braritor.HyperDAL
 	{
 		private TrackedState _recordIdentity = TrackedState.New;
 		private TableMap  _tableMap;
-		private FieldValueCollection _hdPopulation;
+		private FieldValueCollection _columns;
 
 		internal Record (TableMap tableMap)
 		{
 			_tableMap = tableMap;
-			_hdPopulation = new FieldValueCollection();
+			_columns = new FieldValueCollection();
 			_recordIdentity = TrackedState.New;
 		}
 
@@ -47,7 +47,7 @@ namespace Braritor.HyperDAL
 				EntityState state;
 				state = (EntityState)Enum.ToObject(typeof(EntityState), (int)value);
 
-				foreach(FieldValue attribute in _hdPopulation)
+				foreach(FieldValue attribute in _columns)
 				{
 					attribute.State = state;
 				}
@@ -60,10 +60,10 @@ namespace Braritor.HyperDAL
 		[IndexerName("_")]
 		internal object this[int index]
 		{
-			get {return _hdPopulation[index].Value;}
+			get {return _columns[index].Value;}
 			set 
 			{
-				_hdPopulation[index].Value = value;
+				_columns[index].Value = value;
 				UpdateState();
 			}
 		}
@@ -72,10 +72,10 @@ namespace Braritor.HyperDAL
 		[IndexerName("_")]
 		internal object this[string name]
 		{
-			get { return _hdPopulation[name].Value;}
+			get { return _columns[name].Value;}
 			set
 			{
-				_hdPopulation[name].Value = value;
+				_columns[name].Value = value;
 				UpdateState();
 			}
 		}
@@ -83,24 +83,24 @@ namespace Braritor.HyperDAL
 		//获得属性家族
 		internal FieldValueCollection Columns
 		{
-			get{ return _hdPopulation;}
+			get{ return _columns;}
 		}
 
 		public Object Clone()
 		{
-			Record newPopulation = new Record(_tableMap);
+			Record newRecord = new Record(_tableMap);
 
 			for(int i=0;i<_tableMap.ColumnMaps.Count;i++)
 			{
-				FieldValue attr = new FieldValue(newPopulation, _tableMap.ColumnMaps[i]);
-				attr.Value = _hdPopulation[i].Value;
-				attr.OriginalValue = _hdPopulation[i].OriginalValue;
+				FieldValue attr = new FieldValue(newRecord, _tableMap.ColumnMaps[i]);
+				attr.Value = _columns[i].Value;
+				attr.OriginalValue = _columns[i].OriginalValue;
 
-				newPopulation.Columns.AddField(attr);
+				newRecord.Columns.AddField(attr);
 			}
-			newPopulation.UpdateState();
+			newRecord.UpdateState();
 
-			return newPopulation;
+			return newRecord;
 		}
 
 		/// <summary>
@@ -108,10 +108,10 @@ namespace Braritor.HyperDAL
 		/// </summary>
 		internal void LoadFromReader( IDataReader reader )
 		{
-			for(int i=0; i<_hdPopulation.Count; i++)
+			for(int i=0; i<_columns.Count; i++)
 			{
-				_hdPopulation[i].ReadFromDataReader(reader);
-				_hdPopulation[i].State = EntityState.OldClean;
+				_columns[i].ReadFromDataReader(reader);
+				_columns[i].State = EntityState.OldClean;
 			}
 			UpdateState();
 		}
@@ -127,13 +127,13 @@ namespace Braritor.HyperDAL
 				return;
 			}
 
-			for(int i=0;i<_hdPopulation.Count;i++)
+			for(int i=0;i<_columns.Count;i++)
 			{
-				if(!orgAttrList.Contains(_hdPopulation[i].Caption))
+				if(!orgAttrList.Contains(_columns[i].Caption))
 					continue;
 
-				_hdPopulation[i].ReadFromDataReader(reader);
-				_hdPopulation[i].State = EntityState.OldClean;
+				_columns[i].ReadFromDataReader(reader);
+				_columns[i].State = EntityState.OldClean;
 			}
 
 			UpdateState();
@@ -143,7 +143,7 @@ namespace Braritor.HyperDAL
 		/// </summary>
 		internal void ResetFromRow( DataRow row )
 		{
-			foreach(FieldValue attribute in _hdPopulation)
+			foreach(FieldValue attribute in _columns)
 			{
 				if(row!=null)
 					attribute.ReadFromDataRow(row);
@@ -164,7 +164,7 @@ namespace Braritor.HyperDAL
 				return;
 			}
 
-			foreach(FieldValue attribute in _hdPopulation)
+			foreach(FieldValue attribute in _columns)
 			{
 				if(!orgAttrList.Contains(attribute.Caption))
 					continue;
@@ -184,14 +184,14 @@ namespace Braritor.HyperDAL
 		internal void UpdateState()
 		{
 			int greatestIdentity = 0;
-			int myIdentity = 0;
+			int identity = 0;
 
-			foreach(FieldValue attribute in _hdPopulation)
+			foreach(FieldValue attribute in _columns)
 			{
-				myIdentity = (int)attribute.State;
+				identity = (int)attribute.State;
 
-				if(myIdentity > greatestIdentity)
-					greatestIdentity = myIdentity;
+				if(identity > greatestIdentity)
+					greatestIdentity = identity;
 			}
 
 			// it's okay to cast because we control the int enum values

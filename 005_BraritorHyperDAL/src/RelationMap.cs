@@ -139,41 +139,41 @@ namespace Braritor.HyperDAL
 		{
 			if (document != null)
 			{
-				XmlElement local0;
-				local0 = document.CreateElement("relation");
-				local0.SetAttribute("name", _name);
-				local0.SetAttribute("type", _relationType.ToString());
+				XmlElement relationElement;
+				relationElement = document.CreateElement("relation");
+				relationElement.SetAttribute("name", _name);
+				relationElement.SetAttribute("type", _relationType.ToString());
 				if (_parentTable != null)
 				{
-					local0.SetAttribute("parentTable", _parentTable.Name);
+					relationElement.SetAttribute("parentTable", _parentTable.Name);
 				}
 				else
 				{
-					local0.SetAttribute("parentTable", "");
+					relationElement.SetAttribute("parentTable", "");
 				}
 
 				if (_childTable != null)
 				{
-					local0.SetAttribute("childTable", _childTable.Name);
+					relationElement.SetAttribute("childTable", _childTable.Name);
 				}
 				else
 				{
-					local0.SetAttribute("childTable", "");
+					relationElement.SetAttribute("childTable", "");
 				}
 
-				local0.SetAttribute("isRetrieveAuto", _isRetrieveAuto.ToString());
-				local0.SetAttribute("isSaveAuto", _isSaveAuto.ToString());
-				local0.SetAttribute("isDeleteAuto", _isDeleteAuto.ToString());
+				relationElement.SetAttribute("isRetrieveAuto", _isRetrieveAuto.ToString());
+				relationElement.SetAttribute("isSaveAuto", _isSaveAuto.ToString());
+				relationElement.SetAttribute("isDeleteAuto", _isDeleteAuto.ToString());
 
 				foreach (KeyMap keyMap in _keyMaps)
 				{
 					XmlElement xmlElement = keyMap.ToXml(document);
 					if (xmlElement != null)
 					{
-						local0.AppendChild(xmlElement);
+						relationElement.AppendChild(xmlElement);
 					}
 				}
-				return local0;
+				return relationElement;
 			}
 
 			return null;

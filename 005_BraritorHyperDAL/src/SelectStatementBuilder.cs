@@ -19,8 +19,8 @@ namespace Braritor.HyperDAL
 			StringBuilder whereBuilder = new StringBuilder();
 			string tables = record.TableName.ToLower();
 
-			if (_statments[tables] != null)
-				return _statments[tables];
+			if (_statements[tables] != null)
+				return _statements[tables];
 
 			for (int i = 0; i < record.Columns.Count; i++)
 			{
@@ -33,10 +33,10 @@ namespace Braritor.HyperDAL
 					switch (kind)
 					{
 						case ConnectionKind.ORA:
-							mark = ShareNames.CommandOracleDataMarkLitteral + columnMap.MarkName;
+							mark = ShareNames.CommandOracleDataMarkLiteral + columnMap.MarkName;
 							break;
 						case ConnectionKind.SQL:
-							mark = ShareNames.CommandSQLDataMarkLitteral + columnMap.MarkName;
+							mark = ShareNames.CommandSQLDataMarkLiteral + columnMap.MarkName;
 							break;
 						default:
 							mark = string.Intern(StringDecoder.DecodeString("", 485506487));
@@ -64,9 +64,9 @@ namespace Braritor.HyperDAL
 			allBuilder.Replace(ShareNames.CommandUpdateColumnsKeyword, columnsBuilder.ToString());
 			allBuilder.Replace(ShareNames.CommandFilterKeyword, whereBuilder.ToString());
 
-			_statments[tables] = allBuilder.ToString();
+			_statements[tables] = allBuilder.ToString();
 
-			return _statments[tables];
+			return _statements[tables];
 		}
 	}
 }

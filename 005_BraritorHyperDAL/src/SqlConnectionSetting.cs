@@ -37,28 +37,28 @@ namespace Braritor.HyperDAL
 			StringBuilder sb = new StringBuilder();
 
 			if (_hostName != "")
-				sb.Append(ShareNames.SqlConnectionString1 + _hostName + ShareNames.SqlConnectionString2);
+				sb.Append(ShareNames.SqlDataSource + _hostName + ShareNames.SqlSeparator);
 			if (_databaseName != "")
-				sb.Append(ShareNames.SqlConnectionString3 + _databaseName + ShareNames.SqlConnectionString4);
+				sb.Append(ShareNames.SqlInitialCatalog + _databaseName + ShareNames.SqlSeparator);
 			if (_useTrustedConnection)
-				sb.Append(ShareNames.SqlConnectionString5);
+				sb.Append(ShareNames.SqlIntegratedSecurity);
 			else
 			{
 				if (_userName != "")
-					sb.Append(ShareNames.SqlConnectionString6 + _userName + ShareNames.SqlConnectionString7);
+					sb.Append(ShareNames.SqlUserId + _userName + ShareNames.SqlSeparator);
 				if (_password != "")
-					sb.Append(ShareNames.SqlConnectionString8 + (useCipher ? ShareNames.SqlConnectionString9 : _password) + ShareNames.SqlConnectionString10);
+					sb.Append(ShareNames.SqlPassword + (useCipher ? ShareNames.SqlPasswordCipher : _password) + ShareNames.SqlSeparator);
 			}
 
-			sb.Append(ShareNames.SqlConnectionString11 + _persistSecurityInfo.ToString() + ShareNames.SqlConnectionString12);
+			sb.Append(ShareNames.SqlPersistSecurityInfo + _persistSecurityInfo.ToString() + ShareNames.SqlSeparator);
 			sb.Append(string.Intern(StringDecoder.DecodeString("", 2039043360)) + _pooling.ToString());
 			if (_pooling)
 			{
-				sb.Append(ShareNames.SqlConnectionString13);
-				sb.Append(ShareNames.SqlConnectionString19 + _enlist.ToString() + string.Intern(StringDecoder.DecodeString("", 1678818250)));
-				sb.Append(ShareNames.SqlConnectionString14 + _lifeTime.ToString() + ShareNames.SqlConnectionString15);
-				sb.Append(ShareNames.SqlConnectionString16 + _maxSize.ToString() + ShareNames.SqlConnectionString17);
-				sb.Append(ShareNames.SqlConnectionString18 + _minSize.ToString());
+				sb.Append(ShareNames.SqlSeparator);
+				sb.Append(ShareNames.SqlEnlist + _enlist.ToString() + string.Intern(StringDecoder.DecodeString("", 1678818250)));
+				sb.Append(ShareNames.SqlConnectionLifetime + _lifeTime.ToString() + ShareNames.SqlSeparator);
+				sb.Append(ShareNames.SqlMaxPoolSize + _maxSize.ToString() + ShareNames.SqlSeparator);
+				sb.Append(ShareNames.SqlMinPoolSize + _minSize.ToString());
 			}
 
 			return sb.ToString();

@@ -8,7 +8,7 @@ namespace Braritor.HyperDAL {
 		private static StatementProvider _delete;
 		private static StatementProvider _update;
 
-		protected StringDictionary _statments;
+		protected StringDictionary _statements;
 
 		internal abstract string BuildStatement(Record table, ConnectionKind connectionKind);
 
@@ -36,7 +36,7 @@ namespace Braritor.HyperDAL {
 		}
 
 		internal StatementProvider() {
-			_statments = new StringDictionary();
+			_statements = new StringDictionary();
 		}
 
 		#region IDisposable Members

@@ -58,21 +58,20 @@ namespace Braritor.HyperDAL
 
 				_command = broker.CreateCommand();
 				_command.CommandType = CommandType.Text;
-				StringBuilder _sqlCommand = new StringBuilder();
-				// This builder will be used for storing the fitlers...
+				StringBuilder sqlCommand = new StringBuilder();
+				// This builder will be used for storing the filters...
 				this._clauseBuilder = new StringBuilder();
 				
-				_sqlCommand.Append("UPDATE " + _persistenceObject.ClassMap.Table.MarkName);
-				_sqlCommand.Append(" SET ");
+				sqlCommand.Append("UPDATE " + _persistenceObject.ClassMap.Table.MarkName);
+				sqlCommand.Append(" SET ");
 
 				for (int i=0; i<this._updateAttributeCollection.Count; i++)
 				{
 					UpdateAttribute updateAttribute = this._updateAttributeCollection[i];
-					string temp = updateAttribute.BuildAssignment(broker.ConnectionSetting.Kind);
-					_sqlCommand.Append(temp);
+					sqlCommand.Append(updateAttribute.BuildAssignment(broker.ConnectionSetting.Kind));
 					if (i < this._updateAttributeCollection.Count-1)
 					{
-						_sqlCommand.Append(",");
+						sqlCommand.Append(",");
 					}
 					updateAttribute.AddParameter(_command, broker.ConnectionSetting.Kind);
 				}
@@ -82,10 +81,10 @@ namespace Braritor.HyperDAL
 				ProcessClause();
 				if (this._clauseBuilder.ToString() != "")
 				{
-					_sqlCommand.Append(" WHERE ");
-					_sqlCommand.Append(this._clauseBuilder.ToString());
+					sqlCommand.Append(" WHERE ");
+					sqlCommand.Append(this._clauseBuilder.ToString());
 				}
-				_command.CommandText = _sqlCommand.ToString();
+				_command.CommandText = sqlCommand.ToString();
 				int result = 0;
 				if (this._status == true) 
 				{
@@ -156,9 +155,9 @@ namespace Braritor.HyperDAL
 
 		internal override string BuildStatement(Record descriptor, ConnectionKind connectionKind)
 		{
-			StringBuilder sbuf    = new StringBuilder();
-			StringBuilder sbuf2   = new StringBuilder();
-			StringBuilder sbuf3   = new StringBuilder();
+			StringBuilder assignmentBuilder    = new StringBuilder();
+			StringBuilder filterBuilder   = new StringBuilder();
+			StringBuilder statementBuilder   = new StringBuilder();
 			FieldValueCollection cols = descriptor.Columns;
 
 			string uuid = descriptor.TableName.ToLower();
@@ -167,8 +166,8 @@ namespace Braritor.HyperDAL
 			 * Caching support.
 			 */
 			
-			if(_statments[uuid]!=null)
-				return _statments[uuid];
+			if(_statements[uuid]!=null)
+				return _statements[uuid];
 
 			/*
 				 * Building "SET" clause.
@@ -183,20 +182,20 @@ namespace Braritor.HyperDAL
 					string paramName = "";
 
 					if(connectionKind == ConnectionKind.ORA)
-						paramName = SqlUtils.ORA_PARAM_DELIMITOR + map.MarkName;
+						paramName = SqlUtils.ORA_PARAM_DELIMITER + map.MarkName;
 					else if(connectionKind == ConnectionKind.SQL)
-						paramName = SqlUtils.OTHER_PARAM_DELIMITOR + map.MarkName;
+						paramName = SqlUtils.OTHER_PARAM_DELIMITER + map.MarkName;
 					else
 						paramName = "?";
 
-					sbuf.Append(map.MarkName + "=" + paramName);
+					assignmentBuilder.Append(map.MarkName + "=" + paramName);
 
-					sbuf.Append(", ");
+					assignmentBuilder.Append(", ");
 				}
 			}
 
 			// Remove last ", " 
-			sbuf.Remove(sbuf.Length-2, 2);
+			assignmentBuilder.Remove(assignmentBuilder.Length-2, 2);
 						
 			/*
 			 * Building "WHERE" clause.
@@ -211,35 +210,35 @@ namespace Braritor.HyperDAL
 					string paramName = "";
 
 					if(connectionKind == ConnectionKind.ORA)
-						paramName = SqlUtils.ORA_PARAM_DELIMITOR + cols[i].ColumnDefinition.MarkName;
+						paramName = SqlUtils.ORA_PARAM_DELIMITER + cols[i].ColumnDefinition.MarkName;
 					else if(connectionKind == ConnectionKind.SQL)
-						paramName = SqlUtils.OTHER_PARAM_DELIMITOR + cols[i].ColumnDefinition.MarkName;
+						paramName = SqlUtils.OTHER_PARAM_DELIMITER + cols[i].ColumnDefinition.MarkName;
 					else 
 						paramName = "?";
 
 
-					sbuf2.Append(
+					filterBuilder.Append(
 						map.MarkName + "=" + paramName);
 
-					sbuf2.Append(" AND ");
+					filterBuilder.Append(" AND ");
 				}
 			}
 
 			// Remove last " AND "
-			sbuf2.Remove(sbuf2.Length-5, 5);
+			filterBuilder.Remove(filterBuilder.Length-5, 5);
 			
 			/*
 				 * Substitution in template.
 				 */
 
-			sbuf3.Append(SqlTemplate);
+			statementBuilder.Append(SqlTemplate);
 
-			sbuf3.Replace("{table}", descriptor.TableName);
-			sbuf3.Replace("{evaluators}", sbuf.ToString());
-			sbuf3.Replace("{filters}",    sbuf2.ToString());
+			statementBuilder.Replace("{table}", descriptor.TableName);
+			statementBuilder.Replace("{evaluators}", assignmentBuilder.ToString());
+			statementBuilder.Replace("{filters}",    filterBuilder.ToString());
 
-			_statments[uuid] = sbuf3.ToString();
-			return _statments[uuid];
+			_statements[uuid] = statementBuilder.ToString();
+			return _statements[uuid];
 		}
 	}
 

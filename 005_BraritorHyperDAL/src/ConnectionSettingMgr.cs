@@ -53,23 +53,22 @@ namespace Braritor.HyperDAL {
 		}
 
 		private static string CreatePath(string fileName) {
-			string fName = "";
-			string fDir = "";
-			string fBase = "";
+			string fullName = "";
+			string directory = "";
+			string basePath = "";
 			if ( fileName == null || fileName == "" ) return "";
-			fName = fileName;
+			fullName = fileName;
 			try {
-				string dPath = AppDomain.CurrentDomain.BaseDirectory;
-				fBase = Path.GetDirectoryName(dPath);
-				if ( Path.GetDirectoryName(fName) == "" ) {
-					fName = fBase + Path.DirectorySeparatorChar + fName;
+				basePath = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory);
+				if ( Path.GetDirectoryName(fullName) == "" ) {
+					fullName = basePath + Path.DirectorySeparatorChar + fullName;
 				}
-				fName = Path.GetFullPath(fName);
-				fDir = Path.GetDirectoryName(fName);
-				if ( Directory.Exists(fDir) == false ) {
-					Directory.CreateDirectory(fDir);
+				fullName = Path.GetFullPath(fullName);
+				directory = Path.GetDirectoryName(fullName);
+				if ( Directory.Exists(directory) == false ) {
+					Directory.CreateDirectory(directory);
 				}
-				return fName;
+				return fullName;
 			} catch ( Exception e ) {
 				PersistenceBroker.PushMessage(e.Message);
 				PersistenceBroker.PushMessage(PersistenceBroker.Resources.GetString("CannotCreateFileDir",
@@ -207,10 +206,10 @@ namespace Braritor.HyperDAL {
 					string typeName = node.Attributes["typename"].Value;
 					knd = ConnectionKind.OLE;
 					try {
-						XmlAttribute attrib = node.Attributes["name"];
-						if ( attrib != null ) {
+						XmlAttribute attribute = node.Attributes["name"];
+						if ( attribute != null ) {
 							string name;
-							name = attrib.Value;
+							name = attribute.Value;
 							knd = (ConnectionKind) Enum.Parse(typeof(ConnectionKind), typeName, true);
 							ConnectionSetting cs = ConnectionSetting.CreateConnectionSetting(name, knd);
 							if ( cs != null ) {
@@ -242,9 +241,9 @@ namespace Braritor.HyperDAL {
 		/// <returns>True if the method completed successfully, otherwise false</returns>
 		public bool SaveDocument(string fileName) {
 			string path = "";
-			XmlNode cNode;
+			XmlNode connectionNode;
 			XmlDocument doc;
-			XmlElement eDB;
+			XmlElement settingElement;
 			try {
 				if ( this._isDesigntime ) {
 					if ( !_smartLicense.AllowDesigntime ) {
@@ -256,16 +255,16 @@ namespace Braritor.HyperDAL {
 					}
 				}
 
-				cNode = null;
+				connectionNode = null;
 
 				doc = new XmlDocument();
 				doc.LoadXml("<connection default=\"\" version=\"0\"></connection>");
-				cNode = doc.SelectSingleNode("connection");
-				cNode.Attributes["default"].Value = this._default;
+				connectionNode = doc.SelectSingleNode("connection");
+				connectionNode.Attributes["default"].Value = this._default;
 
 				foreach ( ConnectionSetting setting in this._connectionSettings ) {
-					eDB = setting.ToXmlElement(doc);
-					cNode.AppendChild(eDB);
+					settingElement = setting.ToXmlElement(doc);
+					connectionNode.AppendChild(settingElement);
 				}
 
 				path = CreatePath(fileName);
