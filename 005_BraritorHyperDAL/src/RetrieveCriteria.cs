@@ -185,7 +185,7 @@ namespace Braritor.HyperDAL
 							retrieveBuilder.Append(", ");
 					}
 				}
-				if (retrieveBuilder.ToString().EndsWith(", "))   // the last names no mapped column
+				if (retrieveBuilder.ToString().EndsWith(", "))   // the last retrieve attribute maps no column
 					retrieveBuilder.Length -= 2;
 			}
 
